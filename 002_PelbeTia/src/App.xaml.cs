@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using PelbeTia.Tables;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

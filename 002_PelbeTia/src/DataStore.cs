@@ -1,5 +1,4 @@
 using SQLite;
-using PelbeTia.Tables;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using static System.Net.WebRequestMethods;

@@ -45,7 +45,7 @@ namespace PelbeTia
             if (VersioneDBLetta.CompareTo(VersioneDB) < 0)
             {
                 _database.DeleteAll<VersioneDBTable>();
-                _database.Insert(item: new VersioneDBTable() { VersioneDB = VersioneDB });
+                _database.Insert(obj: new VersioneDBTable() { VersioneDB = VersioneDB });
 
 
                 _database.DropTable<UtentiTable>();
@@ -81,22 +81,22 @@ namespace PelbeTia
 
 
                 _database.DeleteAll<AnagraficheTable>();
-                _database.Insert(item: new AnagraficheTable() { CodiceMexal = "501.00001", Descrizione = "Esempio", Tipo = "C" });
-                _database.Insert(item: new AnagraficheTable() { CodiceMexal = "501.00002", Descrizione = "Verbania", Tipo = "C" });
-                _database.Insert(item: new AnagraficheTable() { CodiceMexal = "601.00001", Descrizione = "Fornitore1", Tipo = "F" });
-                _database.Insert(item: new AnagraficheTable() { CodiceMexal = "601.00002", Descrizione = "Fornitore2", Tipo = "F" });
+                _database.Insert(obj: new AnagraficheTable() { CodiceMexal = "501.00001", Descrizione = "Esempio", Tipo = "C" });
+                _database.Insert(obj: new AnagraficheTable() { CodiceMexal = "501.00002", Descrizione = "Verbania", Tipo = "C" });
+                _database.Insert(obj: new AnagraficheTable() { CodiceMexal = "601.00001", Descrizione = "Fornitore1", Tipo = "F" });
+                _database.Insert(obj: new AnagraficheTable() { CodiceMexal = "601.00002", Descrizione = "Fornitore2", Tipo = "F" });
 
 
                 _database.DeleteAll<IndirizziSpedizioneTable>();
 
                 _database.DeleteAll<ArticoliTable>();
-                _database.Insert(item: new ArticoliTable() { Codice = "C1" , Alias = "1", Descrizione = "Articolo 1", Prezzo="1.5" , Giacenza="3" , Ubicazione="AZCD"  });
-                _database.Insert(item: new ArticoliTable() { Codice = "C1b", Alias = "1", Descrizione = "Articolo 1b", Prezzo = "1.51",Giacenza = "4", Ubicazione = "AZCZ" , ConLotto = true});
-                _database.Insert(item: new ArticoliTable() { Codice = "C2" , Alias = "2", Descrizione = "Articolo 2", Prezzo="1.6" , Giacenza="5", Ubicazione = "AZCE" , Extra2="3" });
-                _database.Insert(item: new ArticoliTable() { Codice = "C3" , Alias = "3", Descrizione = "Articolo 3", Prezzo="1.7"  , Giacenza="6", Ubicazione = "AZCG"  , ConLotto = true});
-                _database.Insert(item: new ArticoliTable() { Codice = "C11", Alias = "11", Descrizione = "Articolo 11" , Prezzo="11.5", Giacenza="7", Ubicazione = "AFCD" });
-                _database.Insert(item: new ArticoliTable() { Codice = "C41", Alias = "41", Descrizione = "Articolo 41" , Prezzo="31.5", Giacenza="8", Ubicazione = "ABCD" , Extra3 = "http://client.vendor.example:56780/37GB5207GBU-13_01.jpg" });
-                _database.Insert(item: new ArticoliTable() { Codice = "C42", Alias = "42", Descrizione = "Articolo 42" , Prezzo="21.3", Giacenza="9", Ubicazione = "DCDA" , Extra3 = "https://www.vendor.example/images/logo.png" });
+                _database.Insert(obj: new ArticoliTable() { Codice = "C1" , Alias = "1", Descrizione = "Articolo 1", Prezzo="1.5" , Giacenza="3" , Ubicazione="AZCD"  });
+                _database.Insert(obj: new ArticoliTable() { Codice = "C1b", Alias = "1", Descrizione = "Articolo 1b", Prezzo = "1.51",Giacenza = "4", Ubicazione = "AZCZ" , ConLotto = true});
+                _database.Insert(obj: new ArticoliTable() { Codice = "C2" , Alias = "2", Descrizione = "Articolo 2", Prezzo="1.6" , Giacenza="5", Ubicazione = "AZCE" , Extra2="3" });
+                _database.Insert(obj: new ArticoliTable() { Codice = "C3" , Alias = "3", Descrizione = "Articolo 3", Prezzo="1.7"  , Giacenza="6", Ubicazione = "AZCG"  , ConLotto = true});
+                _database.Insert(obj: new ArticoliTable() { Codice = "C11", Alias = "11", Descrizione = "Articolo 11" , Prezzo="11.5", Giacenza="7", Ubicazione = "AFCD" });
+                _database.Insert(obj: new ArticoliTable() { Codice = "C41", Alias = "41", Descrizione = "Articolo 41" , Prezzo="31.5", Giacenza="8", Ubicazione = "ABCD" , Extra3 = "http://client.vendor.example:56780/37GB5207GBU-13_01.jpg" });
+                _database.Insert(obj: new ArticoliTable() { Codice = "C42", Alias = "42", Descrizione = "Articolo 42" , Prezzo="21.3", Giacenza="9", Ubicazione = "DCDA" , Extra3 = "https://www.vendor.example/images/logo.png" });
 
 
                 _database.DeleteAll<LottiTable>();
@@ -106,15 +106,15 @@ namespace PelbeTia
                 // The warehouse with an empty code is kept as a "none" choice.
                 // SvuotaMagazziniTable restores it after clearing, so the table is never left
                 // without it.
-                _database.Insert(item: new MagazziniTable() { Codice = "", Descrizione = "" });
-                _database.Insert(item: new MagazziniTable() { Codice = "1", Descrizione = "1 - Centrale" });
-                _database.Insert(item: new MagazziniTable() { Codice = "2", Descrizione = "2 - Resi" });
-                _database.Insert(item: new MagazziniTable() { Codice = "3", Descrizione = "3 - Fallati" });
+                _database.Insert(obj: new MagazziniTable() { Codice = "", Descrizione = "" });
+                _database.Insert(obj: new MagazziniTable() { Codice = "1", Descrizione = "1 - Centrale" });
+                _database.Insert(obj: new MagazziniTable() { Codice = "2", Descrizione = "2 - Resi" });
+                _database.Insert(obj: new MagazziniTable() { Codice = "3", Descrizione = "3 - Fallati" });
 
 
                 _database.DeleteAll<MovimentiTable>();
-                _database.Insert(item: new MovimentiTable() { DataCreazione = DateTime.Now,TipoRecord = "OC", SiglaDoc = "OC", NumeroDoc="16", DataDoc = "01/01/2021", CodiceAnagrafica = "501.00001",                                               Evaso = "", CodiceArticolo = "C41",BarcodeArticolo = "41",Colli="3", Quantita = "2", DescrizioneArticolo = "Articolo 41", Nota = "Salumeria" });
-                _database.Insert(item: new MovimentiTable() { DataCreazione = DateTime.Now,TipoRecord = "OC", SiglaDoc = "OC", NumeroDoc = "16", DataDoc = "01/01/2021", CodiceAnagrafica = "501.00001", Evaso = "", CodiceArticolo = "C42",BarcodeArticolo = "42",                Quantita = "3", DescrizioneArticolo = "Articolo 42", Nota = "Salumeria" });
+                _database.Insert(obj: new MovimentiTable() { DataCreazione = DateTime.Now,TipoRecord = "OC", SiglaDoc = "OC", NumeroDoc="16", DataDoc = "01/01/2021", CodiceAnagrafica = "501.00001",                                               Evaso = "", CodiceArticolo = "C41",BarcodeArticolo = "41",Colli="3", Quantita = "2", DescrizioneArticolo = "Articolo 41", Nota = "Salumeria" });
+                _database.Insert(obj: new MovimentiTable() { DataCreazione = DateTime.Now,TipoRecord = "OC", SiglaDoc = "OC", NumeroDoc = "16", DataDoc = "01/01/2021", CodiceAnagrafica = "501.00001", Evaso = "", CodiceArticolo = "C42",BarcodeArticolo = "42",                Quantita = "3", DescrizioneArticolo = "Articolo 42", Nota = "Salumeria" });
 
             }
 
@@ -128,7 +128,7 @@ namespace PelbeTia
             {
                 if (PreconfigurazioneAPK == "DORLENEX" || PreconfigurazioneAPK == "IRDENG")
                 {
-                    _database.Insert(item: new ConfigurazioneTable()
+                    _database.Insert(obj: new ConfigurazioneTable()
                     {
                         Indirizzo = "client.vendor.example",
                         Porta = 12003,
@@ -151,7 +151,7 @@ namespace PelbeTia
                 }
                 else
                 {
-                    _database.Insert(item: new ConfigurazioneTable()
+                    _database.Insert(obj: new ConfigurazioneTable()
                     {
                         Indirizzo = "xxxx.vendor.example",
                         Porta = 12001,
@@ -177,7 +177,7 @@ namespace PelbeTia
                 // 7 becomes "00007", giving "501.00007". Numbers above 99999 are not cut and
                 // produce longer codes. If DalNum is greater than AlNum, nothing is inserted.
                 string num = i.ToString().PadLeft(5, '0');
-                _database.Insert(item: new AnagraficheTable() { CodiceMexal = "501." + num, Descrizione = "Esempio" + num, Tipo = "C" });
+                _database.Insert(obj: new AnagraficheTable() { CodiceMexal = "501." + num, Descrizione = "Esempio" + num, Tipo = "C" });
             }
 
 
@@ -549,7 +549,7 @@ AND (? = '' OR ? = UtenteTerminalino OR UtenteTerminalino = '') ORDER BY MAX(Mov
         public void SvuotaMagazziniTable()
         {
             _database.DeleteAll<MagazziniTable>();
-            _database.Insert(item: new MagazziniTable() { Codice = "", Descrizione = "" });
+            _database.Insert(obj: new MagazziniTable() { Codice = "", Descrizione = "" });
         }
 
         public int InsertUtentiTable(string Utente, string Password, string Extra1, string Extra2, string Extra3, string Extra4, string Extra5)

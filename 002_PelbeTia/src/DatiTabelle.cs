@@ -1,7 +1,6 @@
 using System;
 using SQLite;
 using System.Net;
-using PelbeTia.Tables;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using static System.Net.WebRequestMethods;

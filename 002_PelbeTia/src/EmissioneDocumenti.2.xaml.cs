@@ -137,7 +137,7 @@ namespace PelbeTia
                 string Alias = EmissioneDocumenti_Barcode_Entry.Text.Trim();
                 try
                 {
-                    if (TipoLayout.ToUpper().Equals("SOLLETEC") && bEliminaCaratteriSporchiDaBarcodeTormevan)
+                    if (TipoLayout.ToUpper().Equals("SOLLETEC") && bEliminaCaratteriSporchiDaBarcodeLoggo)
                     {
                         // Strip two fixed characters by code point from the scanned text. This
                         // runs only for this layout when the option is on. The cleaned text is

@@ -9,6 +9,54 @@ namespace PelbeTia
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FinConfigurazione : ContentPage
     {
+        private DateTime UltimaConnessioneVerificataData;
+
+        public FinConfigurazione()
+        {
+            InitializeComponent();
+
+            // The fields start from the configuration row, the table every page reads.
+            ConfigurazioneTable Configurazione = App.Database.GetConfigurazioneTable()[0];
+            FinConfigurazione_Indirizzo_Entry.Text = Configurazione.Indirizzo;
+            FinConfigurazione_Porta_Entry.Text = Configurazione.Porta.ToString();
+            FinConfigurazione_Utente_Entry.Text = Configurazione.Utente;
+            FinConfigurazione_Password_Entry.Text = Configurazione.Password;
+            FinConfigurazione_Terminalino_Entry.Text = Configurazione.Terminalino;
+            FinConfigurazione_Azienda_Entry.Text = Configurazione.Azienda;
+            FinConfigurazione_BarcodeDa_Entry.Text = Configurazione.BarcodeDa.ToString();
+            FinConfigurazione_BarcodeA_Entry.Text = Configurazione.BarcodeA.ToString();
+            FinConfigurazione_TipoLayout_Entry.Text = Configurazione.TipoLayout;
+            FinConfigurazione_GestioneIndirizzi_Switch.IsToggled = Configurazione.GestioneIndirizziSpedizione;
+            FinConfigurazione_SceltaMagazzino_Switch.IsToggled = Configurazione.SceltaMagazzino;
+            FinConfigurazione_GestioneLotti_Switch.IsToggled = Configurazione.GestioneLotti;
+            FinConfigurazione_LottiObbligatori_Switch.IsToggled = Configurazione.LottiObbligatori;
+            FinConfigurazione_ScadenzeObbligatorie_Switch.IsToggled = Configurazione.ScadenzeObbligatorie;
+            FinConfigurazione_InserimentoUbicazioni_Switch.IsToggled = Configurazione.InserimentoUbicazioni;
+            FinConfigurazione_UbicazioniObbligatorie_Switch.IsToggled = Configurazione.UbicazioniObbligatorie;
+            FinConfigurazione_GestioneColliQuantita_Switch.IsToggled = Configurazione.GestioneColliQuantita;
+            FinConfigurazione_NumeroCollo_Switch.IsToggled = Configurazione.NumeroCollo;
+            FinConfigurazione_BattezzaCollo_Switch.IsToggled = Configurazione.BattezzaCollo;
+            FinConfigurazione_NumeroPallet_Switch.IsToggled = Configurazione.NumeroPallet;
+            FinConfigurazione_BattezzaPallet_Switch.IsToggled = Configurazione.BattezzaPallet;
+            FinConfigurazione_RaggruppaQuantita_Switch.IsToggled = Configurazione.RaggruppaQuantita;
+            FinConfigurazione_QuantitaAuto_Switch.IsToggled = Configurazione.QuantitaAuto;
+            FinConfigurazione_CodiciAPeso_Switch.IsToggled = Configurazione.CodiciAPeso;
+            FinConfigurazione_CodiciGS1_128_Switch.IsToggled = Configurazione.CodiciGS1_128;
+            FinConfigurazione_EvasionePerCodice_Switch.IsToggled = Configurazione.EvasionePerCodice;
+            FinConfigurazione_EvasionePerBarcodeDa_Switch.IsToggled = Configurazione.EvasionePerBarcodeDa;
+            FinConfigurazione_EvasionePerUbicazione_Switch.IsToggled = Configurazione.EvasionePerUbicazione;
+            FinConfigurazione_EvasionePerTaglia_Switch.IsToggled = Configurazione.EvasionePerTaglia;
+            FinConfigurazione_FiltraPerUtente_Switch.IsToggled = Configurazione.FiltraPerUtente;
+            FinConfigurazione_LayoutTablet_Switch.IsToggled = Configurazione.LayoutTablet;
+            FinConfigurazione_AlimentaUbicazioni_Switch.IsToggled = Configurazione.AlimentaUbicazioni;
+            FinConfigurazione_NascondiBarcodeOrdine_Switch.IsToggled = Configurazione.NascondiBarcodeOrdine;
+            FinConfigurazione_TotaliDocumenti_Switch.IsToggled = Configurazione.TotaliDocumenti;
+            FinConfigurazione_CopiaArticoloDoppioClick_Switch.IsToggled = Configurazione.CopiaArticoloDoppioClick;
+            FinConfigurazione_UbicazioneDefault_Entry.Text = Configurazione.UbicazioneDefault;
+            FinConfigurazione_EvadiPerMagazzinoRiga_Switch.IsToggled = Configurazione.EvadiPerMagazzinoRiga;
+            FinConfigurazione_EliminaCaratteriSporchiDaBarcodeLotto_Switch.IsToggled = Configurazione.EliminaCaratteriSporchiDaBarcodeLotto;
+        }
+
         private void FinConfigurazione_Chiudi_Button_Click(object sender, EventArgs e)
         {
             // Values reach Properties only in the save handler, so closing the page without saving
@@ -67,11 +115,11 @@ namespace PelbeTia
                 {
                     // The terminal number is stored as text, exactly as entered apart from
                     // trimming.
-                    Application.Current.Properties["Server_Terminalino"] = PelbeTia.Text.Trim();
+                    Application.Current.Properties["Server_Terminalino"] = FinConfigurazione_Terminalino_Entry.Text.Trim();
                 }
                 else
                 {
-                    Application.Current.Properties["Server_Terminalino"] = PelbeTia.Text.Trim();
+                    Application.Current.Properties["Server_Terminalino"] = FinConfigurazione_Terminalino_Entry.Text.Trim();
                 }
 
                 if (Application.Current.Properties.ContainsKey("Server_Azienda") == false)
@@ -415,8 +463,73 @@ namespace PelbeTia
             }
         }
 
+        /// <summary>
+        /// Fills the fields from the saved Properties: entries from strings, switches from bools.
+        /// Tipo Layout is not among the saved keys and keeps its text.
+        /// </summary>
+        private void LeggiCampiDaApplication()
+        {
+            var Proprieta = Application.Current.Properties;
+            FinConfigurazione_Indirizzo_Entry.Text = (string)Proprieta["Server_Apache"];
+            FinConfigurazione_Porta_Entry.Text = (string)Proprieta["Server_Porta"];
+            FinConfigurazione_Utente_Entry.Text = (string)Proprieta["Server_Utente"];
+            FinConfigurazione_Password_Entry.Text = (string)Proprieta["Server_Password"];
+            FinConfigurazione_Terminalino_Entry.Text = (string)Proprieta["Server_Terminalino"];
+            FinConfigurazione_Azienda_Entry.Text = (string)Proprieta["Server_Azienda"];
+            FinConfigurazione_BarcodeDa_Entry.Text = (string)Proprieta["Server_BarcodeDa"];
+            FinConfigurazione_BarcodeA_Entry.Text = (string)Proprieta["Server_BarcodeA"];
+            FinConfigurazione_GestioneIndirizzi_Switch.IsToggled = (bool)Proprieta["GestioneIndirizzi"];
+            FinConfigurazione_SceltaMagazzino_Switch.IsToggled = (bool)Proprieta["SceltaMagazzino"];
+            FinConfigurazione_GestioneLotti_Switch.IsToggled = (bool)Proprieta["GestioneLotti"];
+            FinConfigurazione_LottiObbligatori_Switch.IsToggled = (bool)Proprieta["LottiObbligatori"];
+            FinConfigurazione_ScadenzeObbligatorie_Switch.IsToggled = (bool)Proprieta["ScadenzeObbligatorie"];
+            FinConfigurazione_InserimentoUbicazioni_Switch.IsToggled = (bool)Proprieta["InserimentoUbicazioni"];
+            FinConfigurazione_UbicazioniObbligatorie_Switch.IsToggled = (bool)Proprieta["UbicazioniObbligatorie"];
+            FinConfigurazione_GestioneColliQuantita_Switch.IsToggled = (bool)Proprieta["GestioneColliQuantita"];
+            FinConfigurazione_NumeroCollo_Switch.IsToggled = (bool)Proprieta["NumeroCollo"];
+            FinConfigurazione_BattezzaCollo_Switch.IsToggled = (bool)Proprieta["BattezzaCollo"];
+            FinConfigurazione_NumeroPallet_Switch.IsToggled = (bool)Proprieta["NumeroPallet"];
+            FinConfigurazione_BattezzaPallet_Switch.IsToggled = (bool)Proprieta["BattezzaPallet"];
+            FinConfigurazione_RaggruppaQuantita_Switch.IsToggled = (bool)Proprieta["RaggruppaQuantita"];
+            FinConfigurazione_QuantitaAuto_Switch.IsToggled = (bool)Proprieta["QuantitaAuto"];
+            FinConfigurazione_CodiciAPeso_Switch.IsToggled = (bool)Proprieta["CodiciAPeso"];
+            FinConfigurazione_CodiciGS1_128_Switch.IsToggled = (bool)Proprieta["CodiciGS1_128"];
+            FinConfigurazione_EvasionePerCodice_Switch.IsToggled = (bool)Proprieta["EvasionePerCodice"];
+            FinConfigurazione_EvasionePerBarcodeDa_Switch.IsToggled = (bool)Proprieta["EvasionePerBarcodeDa"];
+            FinConfigurazione_EvasionePerUbicazione_Switch.IsToggled = (bool)Proprieta["EvasionePerUbicazione"];
+            FinConfigurazione_EvasionePerTaglia_Switch.IsToggled = (bool)Proprieta["EvasionePerTaglia"];
+            FinConfigurazione_FiltraPerUtente_Switch.IsToggled = (bool)Proprieta["FiltraPerUtente"];
+            FinConfigurazione_LayoutTablet_Switch.IsToggled = (bool)Proprieta["LayoutTablet"];
+            FinConfigurazione_AlimentaUbicazioni_Switch.IsToggled = (bool)Proprieta["AlimentaUbicazioni"];
+            FinConfigurazione_NascondiBarcodeOrdine_Switch.IsToggled = (bool)Proprieta["NascondiBarcodeOrdine"];
+            FinConfigurazione_TotaliDocumenti_Switch.IsToggled = (bool)Proprieta["TotaliDocumenti"];
+            FinConfigurazione_CopiaArticoloDoppioClick_Switch.IsToggled = (bool)Proprieta["CopiaArticoloDoppioClick"];
+            FinConfigurazione_UbicazioneDefault_Entry.Text = (string)Proprieta["UbicazioneDefault"];
+            FinConfigurazione_EvadiPerMagazzinoRiga_Switch.IsToggled = (bool)Proprieta["EvadiPerMagazzinoRiga"];
+            FinConfigurazione_EliminaCaratteriSporchiDaBarcodeLotto_Switch.IsToggled = (bool)Proprieta["EliminaCaratteriSporchiDaBarcodeLotto"];
+        }
+
+        /// <summary>
+        /// "" when the port and the barcode range are whole numbers, otherwise the message to show.
+        /// </summary>
+        private string VerificaDati()
+        {
+            int Numero;
+            if (!int.TryParse(FinConfigurazione_Porta_Entry.Text, out Numero))
+            {
+                return "Porta non valida";
+            }
+            if (!int.TryParse(FinConfigurazione_BarcodeDa_Entry.Text, out Numero) || !int.TryParse(FinConfigurazione_BarcodeA_Entry.Text, out Numero))
+            {
+                return "Barcode Da / Barcode A non validi";
+            }
+            return "";
+        }
+
         private void FinConfigurazione_CreaClientiTest_Button_Click(object sender, EventArgs e)
         {
+            // The seed holds 501.00001 and 501.00002, so the test customers follow from 3.
+            App.Database.CreaClientiTest(3, 100);
         }
         
         /// <summary>
@@ -440,7 +553,7 @@ namespace PelbeTia
 
         private void FinConfigurazione_Password_Entry_Completed(Object sender, System.EventArgs e)
         {
-            PelbeTia.Focus();
+            FinConfigurazione_Terminalino_Entry.Focus();
         }
 
         private void FinConfigurazione_Terminalino_Entry_Completed(Object sender, System.EventArgs e)

@@ -12,6 +12,7 @@ using System.Net;
 using RestSharp;
 using Newtonsoft.Json;
 using Plugin.SimpleAudioPlayer;
+using PelbeTia.Models;
 
 namespace PelbeTia
 {

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PelbeTia
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrdineCliente : ContentPage
     {
         /// <summary>
