@@ -196,8 +196,25 @@ namespace Xamarin.Forms.Platform.Android
 
         static Element Find(string name)
         {
+            // A button with no field name is found by its text, as the operator reads it.
             var field = Fields(Current).FirstOrDefault(f => f.Key == name);
-            return field.Value ?? throw new InvalidOperationException(name + " is not on " + Current.GetType().Name);
+            return field.Value ?? Buttons(Current).FirstOrDefault(b => b.Text == name && b.IsVisible)
+                ?? throw new InvalidOperationException(name + " is not on " + Current.GetType().Name);
+        }
+
+        static IEnumerable<Button> Buttons(Element element)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                if (child is Button button)
+                {
+                    yield return button;
+                }
+                foreach (var inner in Buttons(child))
+                {
+                    yield return inner;
+                }
+            }
         }
 
         static IEnumerable<KeyValuePair<string, Element>> Fields(Page page)
@@ -294,6 +311,10 @@ namespace Xamarin.Forms.Platform.Android
             if (element is VisualElement visual && !visual.IsVisible)
             {
                 return;
+            }
+            if (element is Button && !names.ContainsKey(element))
+            {
+                names.Add(element, "-");
             }
             if (names.TryGetValue(element, out var name) && !(element is Page))
             {

@@ -1,0 +1,39 @@
+using System.Linq;
+using Xunit;
+
+namespace PelbeTia.Tests
+{
+    public class AvvioTests
+    {
+        // J1: the start creates and seeds the database and shows the main menu.
+        [Fact]
+        public void AvvioMostraMenuEPopolaDatabase()
+        {
+            using (var t = new Terminale())
+            {
+                Assert.Contains("== MainPage", t.Avvio);
+                Assert.Contains("Main_EmissioneDocumenti_Button Button \"Emissione documenti\"", t.Avvio);
+                var db = t.Database;
+                Assert.Equal(2, db.CercaAliasArticoliTable("1").Count);
+                Assert.Equal(2, db.RiempiGridMovimentiTable("OC", "OC", "16", "").Count);
+            }
+        }
+
+        // J13: with TipoLayout IRDENG the main menu is in English.
+        [Fact]
+        public void LayoutIrdengTraduceMenu()
+        {
+            using (var t = new Terminale(db =>
+            {
+                var configurazione = db.GetConfigurazioneTable().First();
+                configurazione.TipoLayout = "IRDENG";
+                db.SaveConfigurazioneTable(configurazione);
+            }))
+            {
+                Assert.Contains("Main_EmissioneDocumenti_Button Button \"Issue documents\"", t.Avvio);
+                Assert.Contains("Main_Sincronizza_Button Button \"Update items and delivery notes\"", t.Avvio);
+                Assert.Contains("Main_Configurazione_Button Button \"Configuration\"", t.Avvio);
+            }
+        }
+    }
+}
