@@ -160,15 +160,9 @@ namespace PelbeTia
         // GS1 application identifiers read here: maximum length and whether it is fixed.
         private static readonly Dictionary<string, KeyValuePair<int, bool>> AI = new Dictionary<string, KeyValuePair<int, bool>>
         {
-            { "00", new KeyValuePair<int, bool>(18, true) },    // SSCC (skipped)
             { "01", new KeyValuePair<int, bool>(14, true) },    // GTIN -> codice
-            { "02", new KeyValuePair<int, bool>(14, true) },    // GTIN contenuto -> codice
             { "10", new KeyValuePair<int, bool>(20, false) },   // lotto
-            { "11", new KeyValuePair<int, bool>(6, true) },     // data produzione (skipped)
-            { "13", new KeyValuePair<int, bool>(6, true) },     // data confezionamento (skipped)
-            { "15", new KeyValuePair<int, bool>(6, true) },     // da consumarsi entro -> scadenza se manca 17
             { "17", new KeyValuePair<int, bool>(6, true) },     // scadenza
-            { "21", new KeyValuePair<int, bool>(20, false) },   // seriale (skipped)
             { "30", new KeyValuePair<int, bool>(8, false) },    // pezzi -> quantita
             { "37", new KeyValuePair<int, bool>(8, false) },    // pezzi contenuti -> quantita
             { "3100", new KeyValuePair<int, bool>(6, true) },   // peso netto kg, n decimali
@@ -204,12 +198,12 @@ namespace PelbeTia
             codice = quantita = "";
         }
 
-        // GS1-128: true when an item code (AI 01 or 02) was read. Parsing stops at the first
+        // GS1-128: true when an item code (AI 01) was read. Parsing stops at the first
         // unknown AI or bad value; what was read before it is kept.
         private static bool AnalizzaGS1(string testo, out string codice, out string quantita, out string lotto, out string scadenza)
         {
             codice = quantita = lotto = scadenza = "";
-            string peso = "", pezzi = "", scad15 = "";
+            string peso = "", pezzi = "";
 
             // Symbology identifier (]C1, ]d2, ]Q3 ...) and leading FNC1
             if (testo.StartsWith("]"))
@@ -269,12 +263,11 @@ namespace PelbeTia
                 if (formato.Value ? valore.Length != formato.Key : valore.Length == 0 || valore.Length > formato.Key)
                     break;
 
-                if (ai == "01" || ai == "02")
+                if (ai == "01")
                 {
                     if (!CifraControlloValida(valore))
                         break;
-                    if (codice == "" || ai == "01")
-                        codice = valore;
+                    codice = valore;
                 }
                 else if (ai == "10")
                 {
@@ -293,22 +286,16 @@ namespace PelbeTia
                     int decimali = ai[3] - '0';
                     peso = FormattaQuantita(decimal.Parse(valore, CultureInfo.InvariantCulture) / (decimal)Math.Pow(10, decimali));
                 }
-                else if (ai == "11" || ai == "13" || ai == "15" || ai == "17")
+                else if (ai == "17")
                 {
-                    string data = DataGS1(valore);
-                    if (data == null)
+                    scadenza = DataGS1(valore);
+                    if (scadenza == null)
                         break;
-                    if (ai == "17")
-                        scadenza = data;
-                    else if (ai == "15")
-                        scad15 = data;
                 }
-                // 00 and 21 are only skipped
             }
 
             quantita = peso != "" ? peso : pezzi;
-            if (scadenza == "")
-                scadenza = scad15;
+            scadenza = scadenza ?? "";
             return codice != "";
         }
 

@@ -23,6 +23,7 @@ namespace Xamarin.Forms.Platform.Android
         static NavigationPage navigation;
         static Page shown;
         static VisualElement focused;
+        static readonly Dictionary<Page, VisualElement> focusedOn = new Dictionary<Page, VisualElement>();
         static AlertArguments question;
 
         public static void Event(string kind, string text)
@@ -105,9 +106,14 @@ namespace Xamarin.Forms.Platform.Android
             {
                 return;
             }
+            // Each page keeps its focused element, as the device does when a page comes back.
             var old = shown;
+            if (old != null)
+            {
+                focusedOn[old] = focused;
+            }
             shown = page;
-            focused = null;
+            focusedOn.TryGetValue(page, out focused);
             ((IVisualElementController)page).IsPlatformEnabled = true;
             if (old != null)
             {

@@ -19,7 +19,7 @@ namespace PelbeTia.Tests
         [InlineData("(01)08001234567897(10)ABC123(17)251231(3103)001500", "08001234567897", "1,5", "ABC123", "31/12/2025")]
         [InlineData("]C10108001234567897" + "10ABC123" + GS + "17251231" + "3103001500", "08001234567897", "1,5", "ABC123", "31/12/2025")]
         [InlineData("0108001234567897" + "17260200" + "3102012345" + "10L9", "08001234567897", "123,45", "L9", "28/02/2026")]
-        [InlineData("(02)08001234567897(37)12", "08001234567897", "12", "", "")]
+        [InlineData("(01)08001234567897(37)12", "08001234567897", "12", "", "")]
         public void GS1_128_DecodificaCodiceQuantitaLottoScadenza(string barcode, string codice, string quantita, string lotto, string scadenza)
         {
             Assert.Equal(new[] { codice, quantita, lotto, scadenza }, Analizza(barcode, false, true));
