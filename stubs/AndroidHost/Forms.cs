@@ -183,18 +183,19 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        // Waits until the UI thread has had nothing to do for a moment (at most maxMs).
-        public void Settle(int quietMs = 250, int maxMs = 1500)
+        // Waits until the UI thread has had nothing to do for a moment; false after maxMs.
+        public bool Settle(int quietMs, int maxMs)
         {
             var start = DateTime.UtcNow;
             while ((DateTime.UtcNow - start).TotalMilliseconds < maxMs)
             {
                 if (Volatile.Read(ref pending) == 0 && (DateTime.UtcNow - lastRun).TotalMilliseconds >= quietMs)
                 {
-                    return;
+                    return true;
                 }
                 Thread.Sleep(20);
             }
+            return false;
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Xamarin.Forms.Platform.Android
             UiLoop.Current.Start();
             var type = head.GetTypes().First(t => t.GetCustomAttribute<global::Android.App.ActivityAttribute>()?.MainLauncher == true);
             UiLoop.Current.Run(() => ((global::Android.App.Activity)Activator.CreateInstance(type)).Create());
-            UiLoop.Current.Settle();
+            Settle();
             Show();
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -61,7 +61,7 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     Event("error", ex.Message);
                 }
-                UiLoop.Current.Settle();
+                Settle();
                 Show();
             }
             Environment.Exit(0);
@@ -115,6 +115,7 @@ namespace Xamarin.Forms.Platform.Android
             shown = page;
             focusedOn.TryGetValue(page, out focused);
             ((IVisualElementController)page).IsPlatformEnabled = true;
+            Watch(page);
             if (old != null)
             {
                 ((IPageController)old).SendDisappearing();
@@ -268,8 +269,13 @@ namespace Xamarin.Forms.Platform.Android
             ((IElementController)element).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, value);
         }
 
+        // Focus requests of the page's elements (and of elements added later) reach the screen.
         static void Watch(Element element)
         {
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                Watch(child);
+            }
             if (element is VisualElement visual && watched.Add(visual))
             {
                 visual.FocusChangeRequested += (s, e) =>
@@ -287,7 +293,32 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
+        // Waits until the UI thread is idle or, while a page polls with timers, until the page
+        // stops changing.
+        static void Settle()
+        {
+            if (UiLoop.Current.Settle(250, 500))
+            {
+                return;
+            }
+            int rounds = 0;
+            for (string before = Render(), now = null; before != now && ++rounds < 20; before = now)
+            {
+                Thread.Sleep(250);
+                now = Render();
+            }
+        }
+
         static void Show()
+        {
+            lock (consoleLock)
+            {
+                Console.Write(Render() + "==" + Environment.NewLine);
+                Console.Out.Flush();
+            }
+        }
+
+        static string Render()
         {
             var text = new StringBuilder();
             UiLoop.Current.Run(() =>
@@ -301,19 +332,15 @@ namespace Xamarin.Forms.Platform.Android
                         names.Add(field.Value, field.Key);
                     }
                 }
+                Watch(page);
                 text.AppendLine("== " + page.GetType().Name + (page.Title != null ? " \"" + page.Title + "\"" : ""));
                 Describe(page, names, text);
             });
-            lock (consoleLock)
-            {
-                Console.Write(text.Append("==").AppendLine().ToString());
-                Console.Out.Flush();
-            }
+            return text.ToString();
         }
 
         static void Describe(Element element, Dictionary<Element, string> names, StringBuilder text)
         {
-            Watch(element);
             if (element is VisualElement visual && !visual.IsVisible)
             {
                 return;
