@@ -116,7 +116,6 @@ namespace Syncfusion.SfDataGrid.XForms
         {
             object item = RowItems()[index];
             SelectedItem = item;
-            SyncIndexFromItem();
             GridDoubleTapped?.Invoke(this, new GridDoubleTappedEventArgs(item));
         }
 

@@ -87,12 +87,7 @@ namespace PelbeTia.Tests
         [Fact]
         public void AliasCondivisoEUbicazioni()
         {
-            using (var t = new Terminale(db =>
-            {
-                var configurazione = db.GetConfigurazioneTable().First();
-                configurazione.AlimentaUbicazioni = true;
-                db.SaveConfigurazioneTable(configurazione);
-            }))
+            using (var t = new Terminale(db => Terminale.Configura(db, c => c.AlimentaUbicazioni = true)))
             {
                 Assert.Contains("| Codice | Descrizione | Alias | Ubic.", t.Invia("tap Main_AlimentaArticoli_Button"));
                 Assert.Contains("== SceltaArticolo", Scansiona(t, "1"));

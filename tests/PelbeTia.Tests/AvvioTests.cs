@@ -23,12 +23,7 @@ namespace PelbeTia.Tests
         [Fact]
         public void LayoutIrdengTraduceMenu()
         {
-            using (var t = new Terminale(db =>
-            {
-                var configurazione = db.GetConfigurazioneTable().First();
-                configurazione.TipoLayout = "IRDENG";
-                db.SaveConfigurazioneTable(configurazione);
-            }))
+            using (var t = new Terminale(db => Terminale.Configura(db, c => c.TipoLayout = "IRDENG")))
             {
                 Assert.Contains("Main_EmissioneDocumenti_Button Button \"Issue documents\"", t.Avvio);
                 Assert.Contains("Main_Sincronizza_Button Button \"Update items and delivery notes\"", t.Avvio);

@@ -57,12 +57,7 @@ namespace PelbeTia.Tests
         [Fact]
         public void ConfigurazioneProtettaChiedePassword()
         {
-            using (var t = new Terminale(db =>
-            {
-                var configurazione = db.GetConfigurazioneTable().First();
-                configurazione.TipoLayout = "PROTETTO";
-                db.SaveConfigurazioneTable(configurazione);
-            }))
+            using (var t = new Terminale(db => Terminale.Configura(db, c => c.TipoLayout = "PROTETTO")))
             {
                 Assert.Contains("== FinPassword", t.Invia("tap Main_Configurazione_Button"));
                 var pagina = t.Invia("type FinPassword_Entry 123", "enter FinPassword_Entry");

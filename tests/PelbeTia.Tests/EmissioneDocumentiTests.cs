@@ -10,16 +10,6 @@ namespace PelbeTia.Tests
         const string Barcode = "EmissioneDocumenti_Barcode_Entry";
         const string Quantita = "EmissioneDocumenti_Quantita_Entry";
 
-        static Action<Database> Configura(Action<ConfigurazioneTable> modifica)
-        {
-            return db =>
-            {
-                var configurazione = db.GetConfigurazioneTable().First();
-                modifica(configurazione);
-                db.SaveConfigurazioneTable(configurazione);
-            };
-        }
-
         // Opens the page (again, so that it reads the configuration) on a document number.
         static string Apri(Terminale t, string numero)
         {
@@ -47,7 +37,7 @@ namespace PelbeTia.Tests
         {
             using (var t = new Terminale(db =>
             {
-                Configura(c => { c.TotaliDocumenti = true; c.SceltaMagazzino = true; c.GestioneIndirizziSpedizione = true; c.RaggruppaQuantita = true; })(db);
+                Terminale.Configura(db, c => { c.TotaliDocumenti = true; c.SceltaMagazzino = true; c.GestioneIndirizziSpedizione = true; c.RaggruppaQuantita = true; });
                 db.InsertIndirizziSpedizioneTable("501.00001", "D1", "Via Roma 1", "", "", "", "", "");
                 db.InsertIndirizziSpedizioneTable("501.00001", "D2", "Via Milano 2", "", "", "", "", "");
             }))
@@ -134,7 +124,7 @@ namespace PelbeTia.Tests
 
                 // The IRD layouts refuse an unknown barcode outright.
                 t.Invia("tap EmissioneDocumenti_Chiudi_Button");
-                Configura(c => { c.TipoLayout = "IRD"; c.SceltaMagazzino = true; })(t.Database);
+                Terminale.Configura(t.Database, c => { c.TipoLayout = "IRD"; c.SceltaMagazzino = true; });
                 t.Invia("tap Main_EmissioneDocumenti_Button", "tap EmissioneDocumenti_Magazzino_Button", "type SceltaMagazzino_Ricerca_Entry Centrale", "enter SceltaMagazzino_Ricerca_Entry");
                 t.Attendi("EmissioneDocumenti_Magazzino_Entry Entry \"1 - Centrale\"");
                 t.Invia("type EmissioneDocumenti_Numero_Entry 22", "enter EmissioneDocumenti_Numero_Entry");
@@ -146,7 +136,7 @@ namespace PelbeTia.Tests
         [Fact]
         public void AliasCondivisoPortaIlLottoDellArticoloScelto()
         {
-            using (var t = new Terminale(Configura(c => { c.GestioneLotti = true; c.LottiObbligatori = true; c.ScadenzeObbligatorie = true; })))
+            using (var t = new Terminale(db => Terminale.Configura(db, c => { c.GestioneLotti = true; c.LottiObbligatori = true; c.ScadenzeObbligatorie = true; })))
             {
                 Apri(t, "23");
                 t.Invia("type " + Barcode + " 1", "enter " + Barcode, "row SceltaArticolo_DataGrid 2", "tap Scegli");
@@ -170,7 +160,7 @@ namespace PelbeTia.Tests
 
                 // Without the obligations a lot article goes in without lot and expiry.
                 t.Invia("tap EmissioneDocumenti_Chiudi_Button");
-                Configura(c => { c.LottiObbligatori = false; c.ScadenzeObbligatorie = false; })(t.Database);
+                Terminale.Configura(t.Database, c => { c.LottiObbligatori = false; c.ScadenzeObbligatorie = false; });
                 Apri(t, "24");
                 t.Invia("type " + Barcode + " 3", "enter " + Barcode, "enter " + Quantita, "enter EmissioneDocumenti_Lotto_Entry");
                 Assert.Contains("| C3 | 1 | Articolo 3 |  |  | 3", t.Invia("enter EmissioneDocumenti_Scadenza_Entry"));
@@ -206,7 +196,7 @@ namespace PelbeTia.Tests
         [Fact]
         public void RaggruppaQuantitaUnisceLaScansioneRipetuta()
         {
-            using (var t = new Terminale(Configura(c => c.RaggruppaQuantita = true)))
+            using (var t = new Terminale(db => Terminale.Configura(db, c => c.RaggruppaQuantita = true)))
             {
                 Apri(t, "30");
                 Scansiona(t, "41");
@@ -220,7 +210,7 @@ namespace PelbeTia.Tests
                 Assert.Equal(2, Righe(t, "30").Count(r => r.CodiceArticolo == "C2"));
 
                 t.Invia("tap EmissioneDocumenti_Chiudi_Button");
-                Configura(c => c.RaggruppaQuantita = false)(t.Database);
+                Terminale.Configura(t.Database, c => c.RaggruppaQuantita = false);
                 Apri(t, "31");
                 Scansiona(t, "41");
                 Scansiona(t, "41");

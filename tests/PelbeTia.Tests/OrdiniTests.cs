@@ -18,17 +18,15 @@ namespace PelbeTia.Tests
         // that a send is attempted and refused at once.
         static Action<Database> Configura(Action<ConfigurazioneTable> modifica = null)
         {
-            return db =>
+            return db => Terminale.Configura(db, configurazione =>
             {
-                var configurazione = db.GetConfigurazioneTable().First();
                 var libera = new TcpListener(IPAddress.Loopback, 0);
                 libera.Start();
                 configurazione.Indirizzo = "127.0.0.1";
                 configurazione.Porta = ((IPEndPoint)libera.LocalEndpoint).Port;
                 libera.Stop();
                 modifica?.Invoke(configurazione);
-                db.SaveConfigurazioneTable(configurazione);
-            };
+            });
         }
 
         static string Apri(Terminale t, string numero)

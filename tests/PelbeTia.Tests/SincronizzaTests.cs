@@ -91,12 +91,13 @@ namespace PelbeTia.Tests
         {
             return db =>
             {
-                var configurazione = db.GetConfigurazioneTable().First();
-                configurazione.Indirizzo = "127.0.0.1";
-                configurazione.Porta = porta != 0 ? porta : server.Porta;
-                configurazione.Password = password;
-                configurazione.TipoLayout = layout;
-                db.SaveConfigurazioneTable(configurazione);
+                Terminale.Configura(db, configurazione =>
+                {
+                    configurazione.Indirizzo = "127.0.0.1";
+                    configurazione.Porta = porta != 0 ? porta : server.Porta;
+                    configurazione.Password = password;
+                    configurazione.TipoLayout = layout;
+                });
                 db.InsertMovimentiTable("MM", "IC", "1", "14/12/2026", "501.00002", "X", "C11", "11", "Articolo 11", "5", "", "", "1", "");
                 var riga = db.RiempiGridMovimentiTable("OC", "OC", "16", "").Single(r => r.CodiceArticolo == "C41");
                 riga.Evaso = "X";

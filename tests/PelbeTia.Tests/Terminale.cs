@@ -37,6 +37,14 @@ namespace PelbeTia.Tests
             Avvio = Leggi();
         }
 
+        /// <summary>Changes the configuration row, the one every page reads.</summary>
+        public static void Configura(Database db, Action<ConfigurazioneTable> modifica)
+        {
+            var configurazione = db.GetConfigurazioneTable()[0];
+            modifica(configurazione);
+            db.SaveConfigurazioneTable(configurazione);
+        }
+
         /// <summary>The program's database, opened beside it.</summary>
         public Database Database => new Database(Path.Combine(Cartella, "PelbeTia.db"));
 

@@ -58,12 +58,7 @@ namespace PelbeTia.Tests
         {
             using (var t = new Terminale(db =>
             {
-                var configurazione = db.GetConfigurazioneTable().First();
-                configurazione.BarcodeDa = 1;
-                configurazione.BarcodeA = 6;
-                configurazione.CodiciAPeso = true;
-                configurazione.CodiciGS1_128 = true;
-                db.SaveConfigurazioneTable(configurazione);
+                Terminale.Configura(db, c => { c.BarcodeDa = 1; c.BarcodeA = 6; c.CodiciAPeso = true; c.CodiciGS1_128 = true; });
                 db.InsertArticoliTable("P41", "000041", "Peso 41", "9.9", "", "", false, "1", "nota P", "", "", "", "");
                 db.InsertArticoliTable("G08", "080000", "GS1 art", "2.2", "", "", false, "3", "", "", "", "", "");
             }))
