@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 
 namespace PelbeTia
 {
@@ -25,12 +26,10 @@ namespace PelbeTia
             { "Emissione documenti", "Issue documents" },
             { "Evasione ordini", "Order fulfilment" },
             { "Riscontro Bolle", "Delivery note check" },
-            { "Lista ordini", "Order list" },
             { "Lista Bolle", "Delivery note list" },
             { "Lista bolle", "Delivery note list" },
             { "Visione prezzi", "Price check" },
             { "Invio dati veloce", "Quick data send" },
-            { "Sincronizza", "Synchronise" },
             { "Sincronizzo...", "Synchronising..." },
             { "Aggiorna Articoli e Bolle", "Update items and delivery notes" },
             { "Configurazione", "Configuration" },
@@ -109,7 +108,6 @@ namespace PelbeTia
             { "Il numero Colli non è valido", "The number of packages is not valid" },
             { "La Data Scadenza non è valida", "The expiry date is not valid" },
             { "Sei sicuro di voler eliminare la riga selezionata?", "Are you sure you want to delete the selected row?" },
-            { "Sei sicuro di voler eliminare la riga dalla tua lista?", "Are you sure you want to remove the row from your list?" },
             { "Solo le righe che hai inserito tu si possono cancellare", "Only the rows you entered can be deleted" },
             { "Magazzino NON è presente", "The warehouse is missing" },
             { "Devi inserire prima UDM Collo", "You must enter the package unit first" },
@@ -133,18 +131,11 @@ namespace PelbeTia
         /// </summary>
         public static string Traduzione(string tipoLayout, string testo)
         {
-            if (testo == null || !string.Equals((tipoLayout ?? "").Trim(), "IRDENG", StringComparison.OrdinalIgnoreCase))
-                return testo;
-
-            string tradotto;
-            if (Inglese.TryGetValue(testo, out tradotto))
-                return tradotto;
-
-            // "[articolo/barcode] messaggio" (OrdineCliente, TWOWAY): the prefix stays as it is.
-            int fine = testo.IndexOf("] ", StringComparison.Ordinal);
-            if (testo.StartsWith("[") && fine > 0 && Inglese.TryGetValue(testo.Substring(fine + 2), out tradotto))
-                return testo.Substring(0, fine + 2) + tradotto;
-
+            string Tradotto;
+            if (testo != null && string.Equals(tipoLayout, "IRDENG", StringComparison.OrdinalIgnoreCase) && Inglese.TryGetValue(testo, out Tradotto))
+            {
+                return Tradotto;
+            }
             return testo;
         }
 
@@ -152,32 +143,17 @@ namespace PelbeTia
 
         #region Barcode
 
-        private const char GS = (char)29;   // FNC1 / group separator of the raw GS1 form
+        // Group separator (FNC1) that ends a variable-length GS1 field.
+        private const char GS = (char)29;
 
         // Quantities go to the Qtà entries, which the pages parse under it-IT: comma decimals.
         private static readonly NumberFormatInfo FormatoQuantita = new NumberFormatInfo { NumberDecimalSeparator = ",", NumberGroupSeparator = "" };
 
-        // GS1 application identifiers read here: maximum length and whether it is fixed.
-        private static readonly Dictionary<string, KeyValuePair<int, bool>> AI = new Dictionary<string, KeyValuePair<int, bool>>
-        {
-            { "01", new KeyValuePair<int, bool>(14, true) },    // GTIN -> codice
-            { "10", new KeyValuePair<int, bool>(20, false) },   // lotto
-            { "17", new KeyValuePair<int, bool>(6, true) },     // scadenza
-            { "30", new KeyValuePair<int, bool>(8, false) },    // pezzi -> quantita
-            { "37", new KeyValuePair<int, bool>(8, false) },    // pezzi contenuti -> quantita
-            { "3100", new KeyValuePair<int, bool>(6, true) },   // peso netto kg, n decimali
-            { "3101", new KeyValuePair<int, bool>(6, true) },
-            { "3102", new KeyValuePair<int, bool>(6, true) },
-            { "3103", new KeyValuePair<int, bool>(6, true) },
-            { "3104", new KeyValuePair<int, bool>(6, true) },
-            { "3105", new KeyValuePair<int, bool>(6, true) },
-        };
-
         /// <summary>
-        /// Decodes a scanned barcode. With codiciGS1_128 a GS1-128 string (raw or with the AIs in
-        /// parentheses) gives code, quantity (310n weight or 30/37 count), lot and expiry; with
-        /// codiciAPeso a weighted EAN-13 (prefix 2) gives code and weight in kg. Parts not decoded
-        /// are "", and codice is "" when the barcode is neither, so callers keep the scanned text.
+        /// Decodes a scanned barcode. With codiciGS1_128 a raw GS1-128 string gives code (AI 01),
+        /// lot (10), expiry (17) and the 310n weight as quantity; with codiciAPeso a weighted
+        /// EAN-13 (prefix 2) gives code and weight in kg. Parts not decoded are "", and codice is
+        /// "" when the barcode is neither, so callers keep the scanned text.
         /// </summary>
         public static void AnalizzaBarcode(string barcode, out string codice, out string quantita, out string lotto, out string scadenza, bool codiciAPeso, bool codiciGS1_128)
         {
@@ -185,175 +161,104 @@ namespace PelbeTia
             quantita = "";
             lotto = "";
             scadenza = "";
-            string testo = (barcode ?? "").Trim();
-            if (testo == "")
-                return;
-
-            if (codiciGS1_128 && AnalizzaGS1(testo, out codice, out quantita, out lotto, out scadenza))
-                return;
-            codice = quantita = lotto = scadenza = "";
-
-            if (codiciAPeso && AnalizzaPeso(testo, out codice, out quantita))
-                return;
-            codice = quantita = "";
-        }
-
-        // GS1-128: true when an item code (AI 01) was read. Parsing stops at the first
-        // unknown AI or bad value; what was read before it is kept.
-        private static bool AnalizzaGS1(string testo, out string codice, out string quantita, out string lotto, out string scadenza)
-        {
-            codice = quantita = lotto = scadenza = "";
-            string peso = "", pezzi = "";
-
-            // Symbology identifier (]C1, ]d2, ]Q3 ...) and leading FNC1
-            if (testo.StartsWith("]"))
-                testo = testo.Length > 3 ? testo.Substring(3) : "";
-            testo = testo.TrimStart(GS);
-            bool parentesi = testo.StartsWith("(");
-
-            int pos = 0;
-            while (pos < testo.Length)
+            if (codiciGS1_128)
             {
-                string ai = null;
-                string valore;
-                KeyValuePair<int, bool> formato = default(KeyValuePair<int, bool>);
-                if (parentesi)
+                string Codice = "";
+                string Quantita = "";
+                string Lotto = "";
+                string Scadenza = "";
+                // The fields are read in turn; an unknown AI or a bad value stops the reading and
+                // what was read before it is kept.
+                bool Valido = true;
+                int Pos = 0;
+                while (Valido && Pos < barcode.Length)
                 {
-                    // "(AI)valore": the value runs to the next parenthesis
-                    int chiusa = testo.IndexOf(')', pos);
-                    if (testo[pos] != '(' || chiusa < 0)
-                        break;
-                    ai = testo.Substring(pos + 1, chiusa - pos - 1);
-                    if (!AI.TryGetValue(ai, out formato))
-                        break;
-                    int prossima = testo.IndexOf('(', chiusa);
-                    if (prossima < 0)
-                        prossima = testo.Length;
-                    valore = testo.Substring(chiusa + 1, prossima - chiusa - 1).Replace(GS.ToString(), "").Trim();
-                    pos = prossima;
-                }
-                else
-                {
-                    // Raw: 2-digit AIs first, then the 4-digit 310n
-                    if (pos + 2 <= testo.Length && AI.TryGetValue(testo.Substring(pos, 2), out formato))
-                        ai = testo.Substring(pos, 2);
-                    else if (pos + 4 <= testo.Length && AI.TryGetValue(testo.Substring(pos, 4), out formato))
-                        ai = testo.Substring(pos, 4);
-                    else
-                        break;
-                    pos += ai.Length;
-                    if (formato.Value)
+                    string Resto = barcode.Substring(Pos);
+                    if (Resto[0] == GS)
                     {
-                        valore = testo.Substring(pos, Math.Min(formato.Key, testo.Length - pos));
-                        pos += valore.Length;
+                        Pos = Pos + 1;
+                    }
+                    else if (Resto.StartsWith("01") && Resto.Length >= 16)
+                    {
+                        Codice = Resto.Substring(2, 14);
+                        Pos = Pos + 16;
+                    }
+                    else if (Resto.StartsWith("10"))
+                    {
+                        int Fine = Resto.IndexOf(GS);
+                        if (Fine < 0)
+                        {
+                            Fine = Resto.Length;
+                        }
+                        Lotto = Resto.Substring(2, Fine - 2);
+                        Pos = Pos + Fine;
+                    }
+                    else if (Resto.StartsWith("17") && Resto.Length >= 8)
+                    {
+                        Scadenza = DataGS1(Resto.Substring(2, 6));
+                        Valido = Scadenza != "";
+                        Pos = Pos + 8;
+                    }
+                    else if (Resto.StartsWith("310") && Resto.Length >= 10 && Resto[3] <= '5' && SoloCifre(Resto.Substring(3, 7)))
+                    {
+                        int Decimali = Resto[3] - '0';
+                        Quantita = FormattaQuantita(decimal.Parse(Resto.Substring(4, 6), CultureInfo.InvariantCulture) / (decimal)Math.Pow(10, Decimali));
+                        Pos = Pos + 10;
                     }
                     else
                     {
-                        int fine = testo.IndexOf(GS, pos);
-                        if (fine < 0)
-                            fine = testo.Length;
-                        valore = testo.Substring(pos, fine - pos);
-                        pos = fine;
+                        Valido = false;
                     }
-                    // a separator may follow a fixed field too
-                    while (pos < testo.Length && testo[pos] == GS)
-                        pos++;
                 }
-
-                if (formato.Value ? valore.Length != formato.Key : valore.Length == 0 || valore.Length > formato.Key)
-                    break;
-
-                if (ai == "01")
+                if (Codice != "")
                 {
-                    if (!CifraControlloValida(valore))
-                        break;
-                    codice = valore;
-                }
-                else if (ai == "10")
-                {
-                    lotto = valore;
-                }
-                else if (ai == "30" || ai == "37")
-                {
-                    if (!SoloCifre(valore))
-                        break;
-                    pezzi = FormattaQuantita(decimal.Parse(valore, CultureInfo.InvariantCulture));
-                }
-                else if (ai.StartsWith("310"))
-                {
-                    if (!SoloCifre(valore))
-                        break;
-                    int decimali = ai[3] - '0';
-                    peso = FormattaQuantita(decimal.Parse(valore, CultureInfo.InvariantCulture) / (decimal)Math.Pow(10, decimali));
-                }
-                else if (ai == "17")
-                {
-                    scadenza = DataGS1(valore);
-                    if (scadenza == null)
-                        break;
+                    codice = Codice;
+                    quantita = Quantita;
+                    lotto = Lotto;
+                    scadenza = Scadenza;
+                    return;
                 }
             }
-
-            quantita = peso != "" ? peso : pezzi;
-            scadenza = scadenza ?? "";
-            return codice != "";
+            // Weighted in-store EAN-13: 2 CCCCCC PPPPP K (code, grams, check digit).
+            if (codiciAPeso && barcode.Length == 13 && barcode[0] == '2' && SoloCifre(barcode))
+            {
+                codice = barcode.Substring(1, 6);
+                quantita = FormattaQuantita(int.Parse(barcode.Substring(7, 5), CultureInfo.InvariantCulture) / 1000m);
+            }
         }
 
-        // Weighted in-store EAN-13: 2 CCCCCC PPPPP K (code, grams, check digit).
-        private static bool AnalizzaPeso(string testo, out string codice, out string quantita)
+        // YYMMDD -> dd/MM/yyyy; day 00 is the last day of the month. "" when not a date.
+        private static string DataGS1(string Valore)
         {
-            codice = quantita = "";
-            if (testo.Length != 13 || testo[0] != '2' || !SoloCifre(testo) || !CifraControlloValida(testo))
-                return false;
-            codice = testo.Substring(1, 6);
-            quantita = FormattaQuantita(int.Parse(testo.Substring(7, 5), CultureInfo.InvariantCulture) / 1000m);
-            return true;
-        }
-
-        // YYMMDD -> dd/MM/yyyy; day 00 is the last day of the month. null when not a date.
-        private static string DataGS1(string valore)
-        {
-            if (!SoloCifre(valore))
-                return null;
-            int anno = 2000 + int.Parse(valore.Substring(0, 2));
-            int mese = int.Parse(valore.Substring(2, 2));
-            int giorno = int.Parse(valore.Substring(4, 2));
-            if (mese < 1 || mese > 12)
-                return null;
-            if (giorno == 0)
-                giorno = DateTime.DaysInMonth(anno, mese);
-            if (giorno > DateTime.DaysInMonth(anno, mese))
-                return null;
-            return FormattaData(anno, mese, giorno);
+            string Data = "";
+            if (SoloCifre(Valore))
+            {
+                int Anno = 2000 + int.Parse(Valore.Substring(0, 2));
+                int Mese = int.Parse(Valore.Substring(2, 2));
+                int Giorno = int.Parse(Valore.Substring(4, 2));
+                if (Giorno == 0 && Mese >= 1 && Mese <= 12)
+                {
+                    Giorno = DateTime.DaysInMonth(Anno, Mese);
+                }
+                Data = FormattaData(Anno, Mese, Giorno);
+            }
+            return Data;
         }
 
         // Zero is left "" so the page keeps its default quantity of 1.
-        private static string FormattaQuantita(decimal valore)
+        private static string FormattaQuantita(decimal Valore)
         {
-            return valore == 0 ? "" : valore.ToString("0.######", FormatoQuantita);
-        }
-
-        // GTIN / EAN check digit (last digit), weights 3,1,3... from the right.
-        private static bool CifraControlloValida(string cifre)
-        {
-            if (cifre.Length < 2 || !SoloCifre(cifre))
-                return false;
-            int somma = 0;
-            for (int i = cifre.Length - 2, peso = 3; i >= 0; i--, peso = 4 - peso)
-                somma += (cifre[i] - '0') * peso;
-            return (10 - somma % 10) % 10 == cifre[cifre.Length - 1] - '0';
-        }
-
-        private static bool SoloCifre(string testo)
-        {
-            if (testo.Length == 0)
-                return false;
-            foreach (char c in testo)
+            string Quantita = "";
+            if (Valore != 0)
             {
-                if (c < '0' || c > '9')
-                    return false;
+                Quantita = Valore.ToString("0.######", FormatoQuantita);
             }
-            return true;
+            return Quantita;
+        }
+
+        private static bool SoloCifre(string Testo)
+        {
+            return Testo.Length > 0 && Testo.All(c => c >= '0' && c <= '9');
         }
 
         #endregion
@@ -362,58 +267,60 @@ namespace PelbeTia
 
         /// <summary>
         /// Expiry typed in short form to dd/MM/yyyy: "3112" (current year), "311225", "31122025",
-        /// "31/12/25", "31-12-2025", "31.12.25". "" stays ""; text that is not a valid date comes
-        /// back unchanged, so the page's own check refuses it.
+        /// "31/12", "31/12/25", "31-12-2025", "31.12.25". "" stays ""; text that is not a valid
+        /// date comes back unchanged, so the page's own check refuses it.
         /// </summary>
         public static string DataBreve(string text)
         {
-            string testo = (text ?? "").Trim();
-            if (testo == "")
-                return "";
-
-            string g, m, a;
-            string[] parti = testo.Split('/', '-', '.');
-            if (parti.Length == 1)
+            string Data = text;
+            string Giorno = "";
+            string Mese = "";
+            string Anno = "";
+            string[] Parti = text.Split('/', '-', '.');
+            if (Parti.Length == 1 && (text.Length == 4 || text.Length == 6 || text.Length == 8))
             {
-                if (!SoloCifre(testo) || (testo.Length != 4 && testo.Length != 6 && testo.Length != 8))
-                    return text;
-                g = testo.Substring(0, 2);
-                m = testo.Substring(2, 2);
-                a = testo.Substring(4);
+                Giorno = text.Substring(0, 2);
+                Mese = text.Substring(2, 2);
+                Anno = text.Substring(4);
             }
-            else if (parti.Length == 2 || parti.Length == 3)
+            else if (Parti.Length == 2 || Parti.Length == 3)
             {
-                g = parti[0];
-                m = parti[1];
-                a = parti.Length == 3 ? parti[2] : "";
-                if (g.Length > 2 || m.Length > 2 || !SoloCifre(g) || !SoloCifre(m) || (a != "" && !SoloCifre(a)))
-                    return text;
+                Giorno = Parti[0];
+                Mese = Parti[1];
+                if (Parti.Length == 3)
+                {
+                    Anno = Parti[2];
+                }
             }
-            else
+            if (Giorno != "" && Giorno.Length <= 2 && Mese != "" && Mese.Length <= 2 && (Anno.Length == 0 || Anno.Length == 2 || Anno.Length == 4) && SoloCifre(Giorno + Mese + Anno))
             {
-                return text;
+                int AnnoCompleto = DateTime.Today.Year;
+                if (Anno.Length == 2)
+                {
+                    AnnoCompleto = 2000 + int.Parse(Anno);
+                }
+                else if (Anno.Length == 4)
+                {
+                    AnnoCompleto = int.Parse(Anno);
+                }
+                string Risultato = FormattaData(AnnoCompleto, int.Parse(Mese), int.Parse(Giorno));
+                if (Risultato != "")
+                {
+                    Data = Risultato;
+                }
             }
-
-            int anno;
-            if (a.Length == 0)
-                anno = DateTime.Today.Year;
-            else if (a.Length == 2)
-                anno = 2000 + int.Parse(a);
-            else if (a.Length == 4)
-                anno = int.Parse(a);
-            else
-                return text;
-
-            int mese = int.Parse(m);
-            int giorno = int.Parse(g);
-            if (anno < 1 || mese < 1 || mese > 12 || giorno < 1 || giorno > DateTime.DaysInMonth(anno, mese))
-                return text;
-            return FormattaData(anno, mese, giorno);
+            return Data;
         }
 
-        private static string FormattaData(int anno, int mese, int giorno)
+        // dd/MM/yyyy, or "" when the day, month or year is out of range.
+        private static string FormattaData(int Anno, int Mese, int Giorno)
         {
-            return new DateTime(anno, mese, giorno).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+            string Data = "";
+            if (Anno >= 1 && Mese >= 1 && Mese <= 12 && Giorno >= 1 && Giorno <= DateTime.DaysInMonth(Anno, Mese))
+            {
+                Data = new DateTime(Anno, Mese, Giorno).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+            }
+            return Data;
         }
 
         #endregion

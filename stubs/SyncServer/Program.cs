@@ -368,21 +368,13 @@ namespace SyncServer
             foreach (string l in lines.Skip(1).Where(l => l.Contains(':')))
                 headers[l.Substring(0, l.IndexOf(':')).Trim()] = l.Substring(l.IndexOf(':') + 1).Trim();
 
-            if (method == "CONNECT")
-            {
-                Reply(s, method, target, 501, "{\"message\":\"this stand-in serves plain http only\"}");
-                return;
-            }
             Uri uri;
-            if (target.StartsWith("/")) uri = new Uri("http://" + UdmHost + target);
-            else if (!Uri.TryCreate(target, UriKind.Absolute, out uri) || uri.Scheme != "http" || uri.Host != UdmHost)
+            if (!Uri.TryCreate(target, UriKind.Absolute, out uri) || uri.Scheme != "http" || uri.Host != UdmHost)
             {
                 Reply(s, method, target, 502, "{\"message\":\"this proxy only serves http://" + UdmHost + "\"}");
                 return;
             }
-            if (headers.TryGetValue("Expect", out var expect) && expect.Equals("100-continue", StringComparison.OrdinalIgnoreCase))
-                s.Write(Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n"), 0, 25);
-            string body = Encoding.UTF8.GetString(ReadBody(s, headers));
+            string body = headers.TryGetValue("Content-Length", out var length) ? Encoding.UTF8.GetString(ReadExact(s, int.Parse(length))) : "";
 
             string path = uri.AbsolutePath.TrimEnd('/');
             var query = uri.Query.TrimStart('?').Split('&').Where(q => q != "")
@@ -421,32 +413,10 @@ namespace SyncServer
             else Reply(s, method, uri.ToString(), 404, "{\"message\":\"not found\"}");
         }
 
-        static byte[] ReadBody(NetworkStream s, Dictionary<string, string> headers)
-        {
-            if (headers.TryGetValue("Content-Length", out var len)) return ReadExact(s, int.Parse(len));
-            if (!headers.TryGetValue("Transfer-Encoding", out var te) || !te.Contains("chunked")) return new byte[0];
-            var body = new MemoryStream();
-            while (true)
-            {
-                int size = Convert.ToInt32(ReadLine(s).Split(';')[0].Trim(), 16);
-                if (size == 0) { while (ReadLine(s) != "") { } return body.ToArray(); }
-                body.Write(ReadExact(s, size), 0, size);
-                ReadLine(s);
-            }
-        }
-
-        static string ReadLine(Stream s)
-        {
-            var sb = new StringBuilder();
-            int b;
-            while ((b = s.ReadByte()) >= 0 && b != '\n') if (b != '\r') sb.Append((char)b);
-            return sb.ToString();
-        }
-
         static void Reply(Stream s, string method, string url, int code, string json, string note = null)
         {
             string reason = code == 200 ? "OK" : code == 400 ? "Bad Request" : code == 401 ? "Unauthorized"
-                : code == 404 ? "Not Found" : code == 501 ? "Not Implemented" : "Bad Gateway";
+                : code == 404 ? "Not Found" : "Bad Gateway";
             byte[] body = Encoding.UTF8.GetBytes(json);
             string head = $"HTTP/1.1 {code} {reason}\r\nContent-Type: application/json; charset=utf-8\r\n"
                 + $"Content-Length: {body.Length}\r\nConnection: close\r\n\r\n";

@@ -30,12 +30,9 @@ namespace Syncfusion.Pdf.Graphics
 
         public PdfStandardFont(PdfFontFamily fontFamily, float size) : base(size)
         {
-            FontFamily = fontFamily;
             string name = fontFamily == PdfFontFamily.Courier ? BaseFont.COURIER : BaseFont.HELVETICA;
             baseFont = BaseFont.CreateFont(name, BaseFont.CP1252, BaseFont.NOT_EMBEDDED);
         }
-
-        public PdfFontFamily FontFamily { get; }
 
         internal override BaseFont BaseFont => baseFont;
     }

@@ -9,8 +9,8 @@ using Xamarin.Forms;
 namespace Syncfusion.XForms.ComboBox
 {
     /// <summary>
-    /// A drop-down choice among the items of ComboBoxSource. SelectedIndex, SelectedItem,
-    /// SelectedValue and Text (never null, "" at start) always agree: setting any one of them, from
+    /// A drop-down choice among the items of ComboBoxSource. SelectedIndex, SelectedItem and Text
+    /// (never null, "" at start) always agree: setting any one of them, from
     /// code or from the host, sets the others and raises ValueChanged when the value changed.
     /// Text set to something not in the source keeps that text with no item (SelectedIndex -1).
     /// A SelectedIndex set before any source is applied when the source arrives. A new source
@@ -29,10 +29,6 @@ namespace Syncfusion.XForms.ComboBox
 
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(
             nameof(SelectedItem), typeof(object), typeof(SfComboBox), null,
-            propertyChanged: (b, o, n) => ((SfComboBox)b).OnItemSet(n));
-
-        public static readonly BindableProperty SelectedValueProperty = BindableProperty.Create(
-            nameof(SelectedValue), typeof(object), typeof(SfComboBox), null,
             propertyChanged: (b, o, n) => ((SfComboBox)b).OnItemSet(n));
 
         public static readonly BindableProperty TextProperty = BindableProperty.Create(
@@ -60,7 +56,6 @@ namespace Syncfusion.XForms.ComboBox
         public object ComboBoxSource { get => GetValue(ComboBoxSourceProperty); set => SetValue(ComboBoxSourceProperty, value); }
         public int SelectedIndex { get => (int)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
-        public object SelectedValue { get => GetValue(SelectedValueProperty); set => SetValue(SelectedValueProperty, value); }
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public bool IsEditableMode { get => (bool)GetValue(IsEditableModeProperty); set => SetValue(IsEditableModeProperty, value); }
         public bool EnableSelectionIndicator { get => (bool)GetValue(EnableSelectionIndicatorProperty); set => SetValue(EnableSelectionIndicatorProperty, value); }
@@ -132,7 +127,7 @@ namespace Syncfusion.XForms.ComboBox
                 Apply(-1, null, false, "");
         }
 
-        /// <summary>Sets all four views of the choice; raises ValueChanged if asked and it changed.</summary>
+        /// <summary>Sets all three views of the choice; raises ValueChanged if asked and it changed.</summary>
         private void Apply(int index, object item, bool raise, string text = null)
         {
             text = text ?? item?.ToString() ?? "";
@@ -145,20 +140,15 @@ namespace Syncfusion.XForms.ComboBox
             {
                 SelectedIndex = index;
                 SelectedItem = item;
-                SelectedValue = item;
                 Text = text;
             }
             finally { syncing = false; }
             if (raise && changed)
-                ValueChanged?.Invoke(this, new ValueChangedEventArgs(item ?? text));
+                ValueChanged?.Invoke(this, new ValueChangedEventArgs());
         }
     }
 
     public class ValueChangedEventArgs : EventArgs
     {
-        public ValueChangedEventArgs(object value) { Value = value; }
-
-        /// <summary>The new value: the item chosen, or the text when it is no item of the source.</summary>
-        public object Value { get; }
     }
 }

@@ -19,9 +19,9 @@ namespace Syncfusion.SfDataGrid.XForms
     public enum AutoGenerateColumnsMode { None, SmartReset }
 
     /// <summary>
-    /// A grid of rows (the items of ItemsSource) shown in Columns. SelectedItem and SelectedIndex
-    /// (0-based position of the item in ItemsSource, -1 for none) always agree, whichever is set,
-    /// whatever SelectionMode says (SelectionMode only matters to a user's touch).
+    /// A grid of rows (the items of ItemsSource) shown in Columns. SelectedItem is cleared when its
+    /// item leaves ItemsSource, whatever SelectionMode says (SelectionMode only matters to a user's
+    /// touch).
     /// </summary>
     public class SfDataGrid : View
     {
@@ -31,11 +31,7 @@ namespace Syncfusion.SfDataGrid.XForms
 
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(
             nameof(SelectedItem), typeof(object), typeof(SfDataGrid), null,
-            propertyChanged: (b, o, n) => ((SfDataGrid)b).SyncIndexFromItem());
-
-        public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create(
-            nameof(SelectedIndex), typeof(int), typeof(SfDataGrid), -1,
-            propertyChanged: (b, o, n) => ((SfDataGrid)b).SyncItemFromIndex());
+            propertyChanged: (b, o, n) => ((SfDataGrid)b).ClearLostSelection());
 
         public static readonly BindableProperty SelectionModeProperty = BindableProperty.Create(
             nameof(SelectionMode), typeof(SelectionMode), typeof(SfDataGrid), SelectionMode.None);
@@ -63,14 +59,11 @@ namespace Syncfusion.SfDataGrid.XForms
             nameof(GridStyle), typeof(DataGridStyle), typeof(SfDataGrid), null,
             defaultValueCreator: b => new DataGridStyle());
 
-        private bool syncing;
-
         public event EventHandler<GridDoubleTappedEventArgs> GridDoubleTapped;
         public event EventHandler<QueryRowStyleEventArgs> QueryRowStyle;
 
         public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
-        public int SelectedIndex { get => (int)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }
         public SelectionMode SelectionMode { get => (SelectionMode)GetValue(SelectionModeProperty); set => SetValue(SelectionModeProperty, value); }
         public SelectionUnit SelectionUnit { get => (SelectionUnit)GetValue(SelectionUnitProperty); set => SetValue(SelectionUnitProperty, value); }
         public ColumnSizer ColumnSizer { get => (ColumnSizer)GetValue(ColumnSizerProperty); set => SetValue(ColumnSizerProperty, value); }
@@ -97,20 +90,19 @@ namespace Syncfusion.SfDataGrid.XForms
 
         /// <summary>
         /// Host: the background of the row at 0-based <paramref name="index"/> in RowItems().
-        /// Raises QueryRowStyle for that item with RowIndex = index + 1 (row 0 is the header) and
-        /// returns the Style.BackgroundColor the handler set, when it marked the event Handled;
-        /// Color.Default (no colour of its own) otherwise.
+        /// Raises QueryRowStyle for that item and returns the Style.BackgroundColor the handler set,
+        /// when it marked the event Handled; Color.Default (no colour of its own) otherwise.
         /// </summary>
         public Color RowBackground(int index)
         {
-            var args = new QueryRowStyleEventArgs(RowItems()[index], index + 1);
+            var args = new QueryRowStyleEventArgs(RowItems()[index]);
             QueryRowStyle?.Invoke(this, args);
             return args.Handled ? args.Style.BackgroundColor : Color.Default;
         }
 
         /// <summary>
         /// Host: a double tap on the row at 0-based <paramref name="index"/> in RowItems(): selects
-        /// the row (SelectedItem/SelectedIndex), then raises GridDoubleTapped with RowData = the item.
+        /// the row (SelectedItem), then raises GridDoubleTapped with RowData = the item.
         /// </summary>
         public void DoubleTapRow(int index)
         {
@@ -119,7 +111,7 @@ namespace Syncfusion.SfDataGrid.XForms
             GridDoubleTapped?.Invoke(this, new GridDoubleTappedEventArgs(item));
         }
 
-        // ---- Selection kept in step ------------------------------------------------------------
+        // ---- Selection cleared with its item ---------------------------------------------------
 
         private void OnItemsSourceChanged(object oldSource, object newSource)
         {
@@ -128,42 +120,15 @@ namespace Syncfusion.SfDataGrid.XForms
             if (newSource is INotifyCollectionChanged newItems)
                 newItems.CollectionChanged += OnItemsChanged;
             // The selection survives a new source (or a change of it) only while its item is in it.
-            SyncIndexFromItem();
+            ClearLostSelection();
         }
 
-        private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e) => SyncIndexFromItem();
+        private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e) => ClearLostSelection();
 
-        private void SyncIndexFromItem()
+        private void ClearLostSelection()
         {
-            if (syncing) return;
-            syncing = true;
-            try
-            {
-                object item = SelectedItem;
-                int index = item == null ? -1 : RowItems().IndexOf(item);
-                if (index < 0) SelectedItem = null;
-                SelectedIndex = index;
-            }
-            finally { syncing = false; }
-        }
-
-        private void SyncItemFromIndex()
-        {
-            if (syncing) return;
-            syncing = true;
-            try
-            {
-                IList rows = RowItems();
-                int index = SelectedIndex;
-                if (index < 0 || index >= rows.Count)
-                {
-                    SelectedItem = null;
-                    SelectedIndex = -1;
-                }
-                else
-                    SelectedItem = rows[index];
-            }
-            finally { syncing = false; }
+            if (SelectedItem != null && !RowItems().Contains(SelectedItem))
+                SelectedItem = null;
         }
     }
 
@@ -215,7 +180,6 @@ namespace Syncfusion.SfDataGrid.XForms
     public class DataGridRowStyle
     {
         public Color BackgroundColor { get; set; } = Color.Default;
-        public Color TextColor { get; set; } = Color.Default;
     }
 
     public class GridDoubleTappedEventArgs : EventArgs
@@ -228,17 +192,10 @@ namespace Syncfusion.SfDataGrid.XForms
 
     public class QueryRowStyleEventArgs : EventArgs
     {
-        public QueryRowStyleEventArgs(object rowData, int rowIndex)
-        {
-            RowData = rowData;
-            RowIndex = rowIndex;
-        }
+        public QueryRowStyleEventArgs(object rowData) { RowData = rowData; }
 
         /// <summary>The item of the row asked about.</summary>
         public object RowData { get; }
-
-        /// <summary>The row's index counting the header as row 0.</summary>
-        public int RowIndex { get; }
 
         public DataGridRowStyle Style { get; } = new DataGridRowStyle();
 

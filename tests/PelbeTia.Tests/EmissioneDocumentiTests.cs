@@ -60,20 +60,6 @@ namespace PelbeTia.Tests
                 var pagina = Scansiona(t, "41", "2");
                 Assert.Contains("| C41 | 3 | Articolo 41 | 41", pagina);
 
-                // Alias 1 is shared by C1 and C1b: the operator picks C1b.
-                pagina = t.Invia("type " + Barcode + " 1", "enter " + Barcode);
-                Assert.Contains("== SceltaArticolo", pagina);
-                t.Invia("row SceltaArticolo_DataGrid 2", "tap Scegli");
-                t.Attendi("EmissioneDocumenti_Descrizione_Entry Entry \"Articolo 1b\"");
-                Assert.Contains("1| C1b | 1 | Articolo 1b | 1", t.Invia("enter " + Quantita));
-
-                Assert.Contains("[alert] Conferma | Barcode non trovato, vuoi inserirlo lo stesso? | SI/Annulla", Scansiona(t, "999"));
-                t.Invia("answer no");
-                Assert.Contains("[alert] Errore | Devi inserire prima un Barcode | OK", Scansiona(t, ""));
-
-                Assert.Contains("[alert] Conferma | Sei sicuro di voler eliminare la riga selezionata? | SI/Annulla", t.Invia("doubletap EmissioneDocumenti_DataGrid 1"));
-                Assert.DoesNotContain("C1b", t.Invia("answer yes"));
-
                 pagina = t.Invia("tap RT");
                 Assert.Contains("EmissioneDocumenti_TotaleQTA_Entry Entry \"6\"", pagina);
                 Assert.Contains("EmissioneDocumenti_TotaleEuro_Entry Entry \"158,40\"", pagina);

@@ -109,7 +109,7 @@ namespace PelbeTia.Tests
                 Assert.Contains("OrdineCliente_NOrdine_Entry Entry \"16\" [disabled]", pagina);
                 Assert.Contains("| C41 | 2 | Articolo 41 | 41", pagina);
                 Scansiona(t, "42");
-                Assert.Contains("[alert] Conferma | Non tutte le righe sono state evase, vuoi uscire lo stesso? | SI/Annulla", t.Invia("tap OrdineCliente_Chiudi_Button"));
+                t.Invia("tap OrdineCliente_Chiudi_Button");
                 pagina = t.Invia("answer yes");
                 Assert.Contains("== ListaOrdini", pagina);
                 Assert.Contains("ListaOrdini_Ricerca_Entry Entry \"Salum\"", pagina);

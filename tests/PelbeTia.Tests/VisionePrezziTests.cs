@@ -73,7 +73,7 @@ namespace PelbeTia.Tests
                 Assert.Contains(Campo(Ricerca, "P41"), pagina);
                 Assert.Contains(Campo("VisionePrezzi_Descrizione_Entry", "Peso 41"), pagina);
 
-                pagina = Cerca(t, "(01)08000000000415(10)L1");
+                pagina = Cerca(t, "010800000000041510L1");
                 Assert.Contains(Campo(Ricerca, "G08"), pagina);
                 Assert.Contains(Campo("VisionePrezzi_Descrizione_Entry", "GS1 art"), pagina);
 
