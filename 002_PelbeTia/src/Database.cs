@@ -338,13 +338,13 @@ string Evaso, string BarcodeArticolo, string CodiceLotto, string DataLotto, stri
 
         public List<ListaOrdiniTable> RiempiGridListaMovimentiTable(string TipoRecord, string Filtro, string FiltroUtente ="")
         {
-            // This returns one row per document number, and the MAX calls pick one value per
-            // group. An empty FiltroUtente shows every document. Otherwise it shows that user's
-            // documents plus those with no user assigned. Documents are ordered by their most
-            // recently inserted line.
+            // This returns one row per document number of the record type, and the MAX calls pick
+            // one value per group. Type and user are tested on each line before grouping. An empty
+            // FiltroUtente shows every document. Otherwise it shows that user's lines plus those
+            // with no user assigned. Documents are ordered by their most recently inserted line.
             return _database.Query<ListaOrdiniTable>(@"SELECT MAX(Descrizione) AS Cliente, NumeroDoc AS Ordine, MAX(DataDoc) AS Data, MAX(Nota) AS Note FROM MovimentiTable 
-LEFT JOIN AnagraficheTable ON CodiceMexal = CodiceAnagrafica GROUP BY NumeroDoc HAVING TipoRecord = ? AND (Cliente LIKE '%' || ? || '%' OR NumeroDoc = ? OR Note LIKE '%' || ? || '%')
-AND (? = '' OR ? = UtenteTerminalino OR UtenteTerminalino = '') ORDER BY MAX(MovimentiTable.Id)", TipoRecord, Filtro, Filtro, Filtro, FiltroUtente, FiltroUtente);
+LEFT JOIN AnagraficheTable ON CodiceMexal = CodiceAnagrafica WHERE TipoRecord = ? AND (? = '' OR ? = UtenteTerminalino OR UtenteTerminalino = '')
+GROUP BY NumeroDoc HAVING (Cliente LIKE '%' || ? || '%' OR NumeroDoc = ? OR Note LIKE '%' || ? || '%') ORDER BY MAX(MovimentiTable.Id)", TipoRecord, FiltroUtente, FiltroUtente, Filtro, Filtro, Filtro);
         }
 
         /// <summary>

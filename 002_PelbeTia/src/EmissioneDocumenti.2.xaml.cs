@@ -3,6 +3,7 @@ using RestSharp;
 using Syncfusion.XForms.ComboBox;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO.Compression;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
@@ -297,9 +298,9 @@ namespace PelbeTia
                             whitelistCodiciFornitoriUltimiAcquisti = ArticoliT2[0].Extra5;
                             if (ArticoliT2[0].Extra2.Trim() != "" && ArticoliT2[0].Extra2.Trim() != "0")
                             {
-                                // The code lookup copies Extra2 into the quantity as it stands,
-                                // without splitting on '*'.
-                                EmissioneDocumenti_Quantita_Entry.Text = ArticoliT2[0].Extra2;
+                                // As for the alias, the quantity is the pieces: the part after
+                                // '*' in "N*M", or the whole value when it has no '*'.
+                                EmissioneDocumenti_Quantita_Entry.Text = ArticoliT2[0].Extra2.Trim().Split('*').Last();
                             }
                         }
                         else

@@ -346,7 +346,11 @@ namespace PelbeTia
                         EmissioneDocumenti_Magazzino_Button.IsEnabled = true;
                     }
                 }
-                EmissioneDocumenti_AMagazzino_Button.IsEnabled = true;
+                // IN has no destination warehouse: its button stays locked.
+                if (EmissioneDocumenti_SiglaDoc_ComboBox.Text.Trim() != "IN")
+                {
+                    EmissioneDocumenti_AMagazzino_Button.IsEnabled = true;
+                }
 
                 EmissioneDocumenti_Cliente_Button.IsEnabled = true;
 

@@ -309,7 +309,7 @@ namespace PelbeTia
             int bytesReadStream = 0;
             var FileTempDati = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "FileDati.tfd");
             var FileTempComp = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "FileDati.tfc");
-            var bf = new BinaryFormatter();
+            var bf = new BinaryFormatter() { Binder = new SoloDataSetBinder() };
             uint DatiInviati = 0;
             uint DaInviare = 0;
             GZipStream gzipCOMP = null;
@@ -926,7 +926,7 @@ namespace PelbeTia
                                                 Main_Sincronizza_Button.Text = "Scrivo Indirizzi...";
                                             });
                                             App.Database.IniziaTransazione();
-                                            if (DataSet.Tables["IndirizziSpedizione"].Rows.Count > 0)
+                                            if (DataSet.Tables.IndexOf("IndirizziSpedizione") >= 0 && DataSet.Tables["IndirizziSpedizione"].Rows.Count > 0)
                                             {
                                                 App.Database.SvuotaIndirizziSpedizioneTable();
                                             }
@@ -961,7 +961,6 @@ namespace PelbeTia
                                             {
                                                 App.Database.SvuotaMagazziniTable();
                                             }
-                                            App.Database.SvuotaMagazziniTable();
                                             int iM = 0;
                                             for (iM = 0; iM < DataSet.Tables["Magazzini"].Rows.Count; iM++)
                                             {
@@ -1150,9 +1149,9 @@ namespace PelbeTia
                                         { }
                                         if ((QuantiAliasConColliQuantita > 0) && (!BoolGestioneColliQuantita))
                                         {
-                                            sSinc = "Attenzione!";
-                                            sSincMessage = "Gestione Colli Quantità disabilitata ma presenti alias con Colli x Quantità";
-                                            await DisplayAlert(sSinc, sSincMessage, "OK");
+                                            var sAttenzione = "Attenzione!";
+                                            var sAttenzioneMessage = "Gestione Colli Quantità disabilitata ma presenti alias con Colli x Quantità";
+                                            await DisplayAlert(sAttenzione, sAttenzioneMessage, "OK");
                                         }
                                         try
                                         {
@@ -1161,9 +1160,9 @@ namespace PelbeTia
                                         }
                                         catch (Exception ex)
                                         {
-                                            sSinc = "Attenzione!";
-                                            sSincMessage = "Errore API (" + ex.Message + ")";
-                                            await DisplayAlert(sSinc, sSincMessage, "OK");
+                                            var sAttenzione = "Attenzione!";
+                                            var sAttenzioneMessage = "Errore API (" + ex.Message + ")";
+                                            await DisplayAlert(sAttenzione, sAttenzioneMessage, "OK");
                                         }
                                     }
                                     await DisplayAlert(sSinc, sSincMessage, "OK");
@@ -1222,20 +1221,6 @@ namespace PelbeTia
                             tcpClient.Close();
                         }
                         catch { }
-                        SyncVeloce = 0;
-                        Device.BeginInvokeOnMainThread(() =>
-                        {
-                            Main_Sincronizza_Button.Text = ORG_Main_Sincronizza_Button_Text;
-                            Main_Sincronizza_Button.IsEnabled = true;
-                            Main_InvioDati_Button.IsEnabled = true;
-                            Main_EmissioneDocumenti_Button.IsEnabled = true;
-                            Main_EvasioneOrdini_Button.IsEnabled = true;
-                            Main_ListaOrdini_Button.IsEnabled = true;
-                            Main_VisionePrezzi_Button.IsEnabled = true;
-                            Main_AlimentaArticoli_Button.IsEnabled = true;
-                            Main_Configurazione_Button.IsEnabled = true;
-
-                        });
 
 
 
@@ -1254,6 +1239,20 @@ namespace PelbeTia
                         });
 
                     }
+                    SyncVeloce = 0;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        Main_Sincronizza_Button.Text = ORG_Main_Sincronizza_Button_Text;
+                        Main_Sincronizza_Button.IsEnabled = true;
+                        Main_InvioDati_Button.IsEnabled = true;
+                        Main_EmissioneDocumenti_Button.IsEnabled = true;
+                        Main_EvasioneOrdini_Button.IsEnabled = true;
+                        Main_ListaOrdini_Button.IsEnabled = true;
+                        Main_VisionePrezzi_Button.IsEnabled = true;
+                        Main_AlimentaArticoli_Button.IsEnabled = true;
+                        Main_Configurazione_Button.IsEnabled = true;
+
+                    });
                     InvioTerminato = true;
                 });
 
@@ -1356,6 +1355,26 @@ namespace PelbeTia
                 {
                     exception = ex;
                 }
+            }
+        }
+
+        // The sync server answers with a DataSet: only the types that a DataSet carries (in the Xml
+        // or the Binary remoting format) are read from the stream, any other type is refused.
+        public class SoloDataSetBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            static readonly Type[] TipiAmmessi = { typeof(DataSet), typeof(SerializationFormat), typeof(SchemaSerializationMode), typeof(Version),
+                                                   typeof(PropertyCollection), typeof(System.Collections.ArrayList), typeof(System.Collections.BitArray), typeof(System.Collections.Hashtable) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                foreach (Type Tipo in TipiAmmessi)
+                {
+                    if (Tipo.FullName == typeName)
+                    {
+                        return Tipo;
+                    }
+                }
+                throw new System.Runtime.Serialization.SerializationException("Tipo non ammesso nei dati ricevuti: " + typeName);
             }
         }
 

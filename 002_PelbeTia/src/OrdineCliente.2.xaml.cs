@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -243,15 +244,27 @@ namespace PelbeTia
                             URLImmagineArticolo = listArticoli[0].Extra3.Trim();
 
                             // Extra2 here is expected as "packages*quantity", e.g. "3*12" gives 3
-                            // packages and quantity 12. A value without '*' or with non-numeric
-                            // parts throws in int.Parse.
+                            // packages and quantity 12. As in Emissione documenti, a part that is
+                            // missing (no '*') or not a number stays at 1.
                             if (OrdineCliente_Colli_Entry.IsVisible && listArticoli[0].Extra2.Trim() != "" && listArticoli[0].Extra2.Trim() != "0")
                             {
-                                int nColli = 0;
-                                int qtaColli = 0;
+                                int nColli = 1;
+                                int qtaColli = 1;
 
-                                nColli = int.Parse(listArticoli[0].Extra2.Trim().Split('*')[0]);
-                                qtaColli = int.Parse(listArticoli[0].Extra2.Trim().Split('*')[1]);
+                                try
+                                {
+                                    nColli = int.Parse(listArticoli[0].Extra2.Trim().Split('*')[0]);
+                                }
+                                catch (Exception)
+                                {
+                                }
+                                try
+                                {
+                                    qtaColli = int.Parse(listArticoli[0].Extra2.Trim().Split('*')[1]);
+                                }
+                                catch (Exception)
+                                {
+                                }
 
                                 OrdineCliente_Colli_Entry.Text = nColli.ToString();
                                 OrdineCliente_Quantita_Entry.Text = qtaColli.ToString();
@@ -324,11 +337,11 @@ namespace PelbeTia
                             URLImmagineArticolo = listArticoliCodice[0].Extra3.Trim();
 
 
-                            // In the code-search branch Extra2 is copied verbatim as the quantity,
-                            // without the "packages*quantity" split used for aliases.
+                            // In the code-search branch the quantity is the part after '*' of
+                            // "packages*quantity", or the whole value when it has no '*'.
                             if (listArticoliCodice[0].Extra2.Trim() != "" && listArticoliCodice[0].Extra2.Trim() != "0")
                             {
-                                OrdineCliente_Quantita_Entry.Text = listArticoliCodice[0].Extra2;
+                                OrdineCliente_Quantita_Entry.Text = listArticoliCodice[0].Extra2.Trim().Split('*').Last();
                             }
                         }
                         else

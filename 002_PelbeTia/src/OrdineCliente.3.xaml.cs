@@ -442,6 +442,42 @@ namespace PelbeTia
 
             #endregion
 
+            string pScadenza = OrdineCliente_Scadenza_Entry.Text.Trim();
+            // If the short date conversion throws, the raw text is kept and validated below.
+            try
+            {
+                pScadenza = Supporto.DataBreve(OrdineCliente_Scadenza_Entry.Text.Trim());
+            }
+            catch
+            {
+            }
+
+            // An empty expiry is allowed. A non-empty one must parse as a date.
+            if (pScadenza != "")
+            {
+                DateTime dTest;
+                if (DateTime.TryParse(pScadenza, out dTest) == false)
+                {
+                    var player = Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current;
+                    player.Load("Alert.mp3");
+                    player.Play();
+
+                    sTitolo = "Errore";
+                    sMessaggio = "La Data Scadenza non è valida";
+                    sTitolo = Supporto.Traduzione(TipoLayout, sTitolo);
+                    sMessaggio = Supporto.Traduzione(TipoLayout, sMessaggio);
+                    await DisplayAlert(sTitolo, sMessaggio, "OK");
+
+                    InInserimentoRecord = false;
+
+                    return;
+                }
+                else
+                {
+                    OrdineCliente_Scadenza_Entry.Text = dTest.ToString("dd/MM/yyyy");
+                }
+            }
+
             #region "Decremento quanto inserito sulle righe da evadere"
 
             // Se non ho selezionato una quantità di colli specifica da evadere, 
@@ -506,42 +542,6 @@ namespace PelbeTia
             #endregion
 
             #region "Inserimento nuovo record"
-
-            string pScadenza = OrdineCliente_Scadenza_Entry.Text.Trim();
-            // If the short date conversion throws, the raw text is kept and validated below.
-            try
-            {
-                pScadenza = Supporto.DataBreve(OrdineCliente_Scadenza_Entry.Text.Trim());
-            }
-            catch
-            {
-            }
-
-            // An empty expiry is allowed. A non-empty one must parse as a date.
-            if (pScadenza != "")
-            {
-                DateTime dTest;
-                if (DateTime.TryParse(pScadenza, out dTest) == false)
-                {
-                    var player = Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current;
-                    player.Load("Alert.mp3");
-                    player.Play();
-
-                    sTitolo = "Errore";
-                    sMessaggio = "La Data Scadenza non è valida";
-                    sTitolo = Supporto.Traduzione(TipoLayout, sTitolo);
-                    sMessaggio = Supporto.Traduzione(TipoLayout, sMessaggio);
-                    await DisplayAlert(sTitolo, sMessaggio, "OK");
-
-                    InInserimentoRecord = false;
-
-                    return;
-                }
-                else
-                {
-                    OrdineCliente_Scadenza_Entry.Text = dTest.ToString("dd/MM/yyyy");
-                }
-            }
 
             // Grouping merges the new pick into an existing picked line ("X") with the same
             // barcode, lot, expiry, location and package number. This happens only when the

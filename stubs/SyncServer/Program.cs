@@ -22,7 +22,8 @@
 //       only between its 300 and packet 1, and nothing may come before the 300.) Any server-side failure,
 //       e.g. a missing data file, is answered 199 + its message (the app shows "Errore lato SERVER").
 //  C->S 300 when stored  |  199 + 8000 chars on its own error (also after a 100).
-// Modo 0 sends all eight tables; Modo 1 only Feedback and Ordini (all MainPage reads in that mode).
+// Modo 0 sends all eight tables (IndirizziSpedizione only when its file is there: MainPage checks for that
+// table); Modo 1 only Feedback and Ordini (all MainPage reads in that mode).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -165,6 +166,7 @@ namespace SyncServer
             var ds = new DataSet();
             foreach (var name in modo == 1 ? FastTables : FullTables)
             {
+                if (name == "IndirizziSpedizione" && !File.Exists(Path.Combine(DataDir, name + ".txt"))) continue;
                 ds.Tables.Add(LoadTable(name));
                 WriteInts(s, 99);
             }

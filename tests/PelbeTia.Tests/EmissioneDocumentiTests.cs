@@ -204,6 +204,31 @@ namespace PelbeTia.Tests
             }
         }
 
+        // The saved sigla IN keeps the destination warehouse locked, also on a number with no rows.
+        [Fact]
+        public void SiglaINSenzaMagazzinoDiDestinazione()
+        {
+            using (var t = new Terminale(db => Terminale.Configura(db, c => { c.UltimaSigla = "IN"; c.SceltaMagazzino = true; })))
+            {
+                const string Bloccato = "EmissioneDocumenti_AMagazzino_Button Button \"A Magaz.\" [disabled]";
+                Assert.Contains(Bloccato, t.Invia("tap Main_EmissioneDocumenti_Button"));
+                Assert.Contains(Bloccato, t.Invia("type EmissioneDocumenti_Numero_Entry 70", "enter EmissioneDocumenti_Numero_Entry"));
+            }
+        }
+
+        // An article found by its code and sold as packages*pieces ("2*6") takes the pieces as quantity.
+        [Fact]
+        public void ArticoloPerCodiceConColliPerPezzi()
+        {
+            using (var t = new Terminale(db => db.InsertArticoliTable("P6", "", "Pacco da 6", "1", "", "", false, "1", "", "2*6", "", "", "")))
+            {
+                Apri(t, "71");
+                Assert.Contains("EmissioneDocumenti_Quantita_Entry Entry \"6\"", t.Invia("type " + Barcode + " P6", "enter " + Barcode));
+                Scansiona(t, "P6");
+                Assert.Equal("6", Assert.Single(Righe(t, "71")).Quantita);
+            }
+        }
+
         [Fact]
         public void DoppioToccoEliminaLaRigaDopoLaDomanda()
         {

@@ -178,6 +178,57 @@ namespace PelbeTia.Tests
             }
         }
 
+        // J5: packages*pieces of the article: a plain number (C2: "3") is the packages, pieces
+        // stay 1; found by code, "2*6" gives 6 pieces.
+        [Fact]
+        public void ColliEPezziDellArticolo()
+        {
+            using (var t = new Terminale(db =>
+            {
+                Terminale.Configura(db, c => c.GestioneColliQuantita = true);
+                db.InsertArticoliTable("P6", "", "Pacco da 6", "1", "", "", false, "1", "", "2*6", "", "", "");
+            }))
+            {
+                Apri(t, "16");
+                var pagina = t.Invia("type " + Barcode + " 2", "enter " + Barcode);
+                Assert.DoesNotContain("[exception]", pagina);
+                Assert.Contains("OrdineCliente_Descrizione_Entry Entry \"Articolo 2\"", pagina);
+                Assert.Contains(Quantita + " Entry \"1\"", pagina);
+
+                Assert.Contains(Quantita + " Entry \"6\"", t.Invia("type " + Barcode + " P6", "enter " + Barcode));
+            }
+        }
+
+        // J5: an expiry that is not a date is refused before the order lines are touched.
+        [Fact]
+        public void ScadenzaErrataNonToccaLOrdine()
+        {
+            using (var t = new Terminale(Configura(c => c.GestioneLotti = true)))
+            {
+                Apri(t, "16");
+                t.Invia("type " + Barcode + " 41", "enter " + Barcode, "type OrdineCliente_Scadenza_Entry 99/99/99");
+                Assert.Contains("[alert] Errore | La Data Scadenza non è valida | OK", t.Invia("enter " + Quantita));
+                var c41 = Righe(t, "16", "").Single(r => r.CodiceArticolo == "C41");
+                Assert.Equal("2|3", c41.Quantita + "|" + c41.Colli);
+
+                t.Invia("type OrdineCliente_Scadenza_Entry 311227");
+                Assert.Contains("| C41 | 1 | Articolo 41 |  | 31/12/2027 | 41  (#FF90EE90)", t.Invia("enter " + Quantita));
+                Assert.Equal("5", Righe(t, "16", "").Single(r => r.CodiceArticolo == "C41").Quantita);
+            }
+        }
+
+        // J6: another document with the order's number is neither listed nor hides the order.
+        [Fact]
+        public void ListaOrdiniSoloOrdini()
+        {
+            using (var t = new Terminale(db => db.InsertMovimentiTable("MM", "IC", "16", "14/12/2026", "501.00002", "X", "C11", "11", "Articolo 11", "1", "", "", "1", "")))
+            {
+                var pagina = t.Invia("tap Main_ListaOrdini_Button");
+                Assert.Contains("1| 16 | 01/01/2021 | Esempio | Salumeria", pagina);
+                Assert.DoesNotContain("2|", pagina);
+            }
+        }
+
         // J5 by article code, with automatic quantity and grouping: the scan is inserted at once,
         // picks of one barcode add up in one row, and a shared alias asks which article.
         [Fact]

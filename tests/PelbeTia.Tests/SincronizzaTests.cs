@@ -169,6 +169,26 @@ namespace PelbeTia.Tests
             }
         }
 
+        // J10 with a server that sends no IndirizziSpedizione table: the sync completes and the
+        // terminal keeps its addresses.
+        [Fact]
+        public void SenzaIndirizziSpedizioneTieneQuelliDelTerminale()
+        {
+            using (var server = new ServerSync())
+            using (var t = new Terminale(db =>
+            {
+                Prepara(server)(db);
+                db.InsertIndirizziSpedizioneTable("501.00001", "D1", "Via Roma 1", "", "", "", "", "");
+            }))
+            {
+                File.Delete(Path.Combine(server.Dati, "IndirizziSpedizione.txt"));
+                var uscita = Fino(t, "tap Main_Sincronizza_Button", "[alert]");
+                Assert.Contains("[alert] Sincronizzazione | Sincronizzazione completa | OK", uscita);
+                Assert.Equal("Via Roma 1", t.Database.CercaCodiceIndirizziSpedizioneTable("501.00001", "D1").Single().Descrizione);
+                Assert.Equal("Bar Centrale", t.Database.CercaCodiceMexalAnagraficheTable("501.00011").Single().Descrizione);
+            }
+        }
+
         // J11: Invio dati veloce sends and deletes the "X" rows and replaces only the orders
         // (a quantity in packs of QuantitaDelCollo becomes pieces while Gestione Colli Quantità
         // is off); articles, customers and operators stay as they were.
@@ -227,7 +247,8 @@ namespace PelbeTia.Tests
         }
 
         // A wrong password and a server that is not running both show their error, leave the "X"
-        // rows unsent and give the buttons back.
+        // rows unsent and give the buttons back; so does a failure before the connection (no
+        // configuration row).
         [Fact]
         public void PasswordErrataEServerAssenteNonInviano()
         {
@@ -247,6 +268,13 @@ namespace PelbeTia.Tests
                 Assert.DoesNotContain("[disabled]", t.Attendi(MenuAttivo + Environment.NewLine));
                 Assert.Equal(2, DaInviare(t.Database));
                 Assert.Equal(2, t.Database.RiempiGridMovimentiTable("OC", "OC", "16", "*").Count);
+
+                using (var sql = new SQLiteConnection(Path.Combine(t.Cartella, "PelbeTia.db")))
+                {
+                    sql.DeleteAll<ConfigurazioneTable>();
+                }
+                Assert.Contains("[alert] Errore | System.ArgumentOutOfRangeException", Fino(t, "tap Main_Sincronizza_Button", "[alert]"));
+                Assert.DoesNotContain("[disabled]", t.Attendi(MenuAttivo + Environment.NewLine));
             }
         }
     }
