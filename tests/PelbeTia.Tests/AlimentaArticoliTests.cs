@@ -16,7 +16,7 @@ namespace PelbeTia.Tests
         static string Righe(Terminale t) => string.Join(" ", t.Database.RiempiGridMovimentiTable("AB", "*", "", "X")
             .OrderBy(r => r.ID).Select(r => r.SiglaDoc + ":" + r.CodiceArticolo + ":" + r.BarcodeArticolo + ":" + r.DescrizioneArticolo + ":" + r.Ubicazione));
 
-        // J9: aliases fed to an article found by alias and to one found by code.
+        // Aliases fed to an article found by alias and to one found by code.
         [Fact]
         public void AlimentaAliasScriveRigheAB()
         {
@@ -37,7 +37,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J9: RicercaArticolo for an unknown barcode, the alias rules (repeat skipped, alias of the
+        // RicercaArticolo for an unknown barcode, the alias rules (repeat skipped, alias of the
         // same article refused, of another article only when confirmed), no article, delete.
         [Fact]
         public void RicercaArticoloDuplicatiEdEliminazione()
@@ -82,7 +82,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J9 with AlimentaUbicazioni: the shared alias through SceltaArticolo, the location, and a
+        // With AlimentaUbicazioni: the shared alias through SceltaArticolo, the location, and a
         // barcode already fed at the same location skipped (at another location written).
         [Fact]
         public void AliasCondivisoEUbicazioni()

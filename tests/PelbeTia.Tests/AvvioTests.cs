@@ -5,7 +5,7 @@ namespace PelbeTia.Tests
 {
     public class AvvioTests
     {
-        // J1: the start creates and seeds the database and shows the main menu.
+        // The start creates and seeds the database and shows the main menu.
         [Fact]
         public void AvvioMostraMenuEPopolaDatabase()
         {
@@ -19,7 +19,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J13: with TipoLayout IRDENG the main menu is in English.
+        // With TipoLayout IRDENG the main menu is in English.
         [Fact]
         public void LayoutIrdengTraduceMenu()
         {

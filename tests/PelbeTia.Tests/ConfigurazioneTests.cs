@@ -5,7 +5,7 @@ namespace PelbeTia.Tests
 {
     public class ConfigurazioneTests
     {
-        // J2: the settings typed on the page are saved into the ConfigurazioneTable row and shown
+        // The settings typed on the page are saved into the ConfigurazioneTable row and shown
         // again when the page is reopened; a port that is not a number is refused and the row keeps
         // the previous one; "Crea Clienti Test" adds the test customers.
         [Fact]
@@ -52,7 +52,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J2: with a protected layout the settings open only after the SystemConfig password;
+        // With a protected layout the settings open only after the SystemConfig password;
         // a wrong one is refused, Chiudi goes back to the menu, and saving keeps the layout.
         [Fact]
         public void ConfigurazioneProtettaChiedePassword()
@@ -77,7 +77,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J3: with operators in UtentiTable the pages ask for the password first: a wrong one is
+        // With operators in UtentiTable the pages ask for the password first: a wrong one is
         // refused, the right one (any case) opens the page and puts the operator in the header,
         // and the next page opens without asking again.
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace PelbeTia.Tests
 {
-    // J4: Emissione documenti, driven through the screen from the main menu.
+    // Emissione documenti, driven through the screen from the main menu.
     public class EmissioneDocumentiTests
     {
         const string Barcode = "EmissioneDocumenti_Barcode_Entry";

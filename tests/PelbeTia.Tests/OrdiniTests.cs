@@ -7,7 +7,7 @@ using Xunit;
 
 namespace PelbeTia.Tests
 {
-    // J5 Evasione ordini and J6 Lista ordini, driven through the screen from the main menu, on the
+    // Evasione ordini and Lista ordini, driven through the screen from the main menu, on the
     // seeded order 16 (C41: Quantita 2 x Colli 3 = 6 open; C42: 3 open).
     public class OrdiniTests
     {
@@ -56,7 +56,7 @@ namespace PelbeTia.Tests
             return t.Database.RiempiGridMovimentiTable("OC", "*", numero, evaso);
         }
 
-        // J5: order 16 picked in full; the open lines go, the picked rows "X" stay.
+        // Order 16 picked in full; the open lines go, the picked rows "X" stay.
         [Fact]
         public void EvasioneCompletaOrdine16()
         {
@@ -91,7 +91,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J6: the list filters as the operator types; Enter and a double tap open the order with
+        // The list filters as the operator types; Enter and a double tap open the order with
         // its number locked; "Chiudi e Invia" sends and reopens the list with the same filter.
         [Fact]
         public void ListaOrdiniApreOrdineEInvia()
@@ -128,7 +128,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J5: what is refused or asked about, deleting by double tap, Chiudi with open lines,
+        // What is refused or asked about, deleting by double tap, Chiudi with open lines,
         // "Chiudi e Invia" handing on to the send, and an order number that is not there.
         [Fact]
         public void RifiutiChiusuraEInvio()
@@ -178,7 +178,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J5: packages*pieces of the article: a plain number (C2: "3") is the packages, pieces
+        // Packages*pieces of the article: a plain number (C2: "3") is the packages, pieces
         // stay 1; found by code, "2*6" gives 6 pieces.
         [Fact]
         public void ColliEPezziDellArticolo()
@@ -199,7 +199,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J5: an expiry that is not a date is refused before the order lines are touched.
+        // An expiry that is not a date is refused before the order lines are touched.
         [Fact]
         public void ScadenzaErrataNonToccaLOrdine()
         {
@@ -217,7 +217,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J6: another document with the order's number is neither listed nor hides the order.
+        // Another document with the order's number is neither listed nor hides the order.
         [Fact]
         public void ListaOrdiniSoloOrdini()
         {
@@ -229,7 +229,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J5 by article code, with automatic quantity and grouping: the scan is inserted at once,
+        // By article code, with automatic quantity and grouping: the scan is inserted at once,
         // picks of one barcode add up in one row, and a shared alias asks which article.
         [Fact]
         public void EvasionePerCodiceConQuantitaAutoERaggruppamento()
@@ -253,7 +253,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J5 by warehouse and location: no warehouse is refused; only the open line in the chosen
+        // By warehouse and location: no warehouse is refused; only the open line in the chosen
         // warehouse and location is picked from.
         [Fact]
         public void EvasionePerMagazzinoEUbicazione()

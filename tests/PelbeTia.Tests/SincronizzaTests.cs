@@ -122,7 +122,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J10 from the start: settings typed on the configuration page, Sincronizza sends the "X"
+        // From the start: settings typed on the configuration page, Sincronizza sends the "X"
         // rows (deleted on the terminal) and replaces every table with the server's; the buttons
         // come back. A Feedback with "Errore Esecuzione Sprix" is shown and leaves the orders alone
         // (the rows sent are still deleted).
@@ -169,7 +169,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J10 with a server that sends no IndirizziSpedizione table: the sync completes and the
+        // With a server that sends no IndirizziSpedizione table: the sync completes and the
         // terminal keeps its addresses.
         [Fact]
         public void SenzaIndirizziSpedizioneTieneQuelliDelTerminale()
@@ -189,7 +189,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J11: Invio dati veloce sends and deletes the "X" rows and replaces only the orders
+        // Invio dati veloce sends and deletes the "X" rows and replaces only the orders
         // (a quantity in packs of QuantitaDelCollo becomes pieces while Gestione Colli Quantità
         // is off); articles, customers and operators stay as they were.
         [Fact]
@@ -220,7 +220,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J12: with layout JALLAVEL the sync ends with the UDM download from the web API (through
+        // With layout JALLAVEL the sync ends with the UDM download from the web API (through
         // http_proxy); when the API refuses the login, "Errore API" is shown and UdmTable keeps
         // its rows.
         [Fact]

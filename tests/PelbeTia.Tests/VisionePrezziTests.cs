@@ -14,7 +14,7 @@ namespace PelbeTia.Tests
 
         static string Cerca(Terminale t, string barcode) => t.Invia("type " + Ricerca + " " + barcode, "enter " + Ricerca);
 
-        // J7: alias, shared alias through SceltaArticolo, code without alias, unknown barcode.
+        // Alias, shared alias through SceltaArticolo, code without alias, unknown barcode.
         [Fact]
         public void MostraArticoloPerAliasCodiceEAliasCondiviso()
         {
@@ -51,7 +51,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J7: the alias slice BarcodeDa..BarcodeA (only when the barcode reaches BarcodeA), applied
+        // The alias slice BarcodeDa..BarcodeA (only when the barcode reaches BarcodeA), applied
         // also to the code decoded from a weighted EAN-13 or a GS1-128 barcode.
         [Fact]
         public void TagliaAliasEDecodificaBarcode()
@@ -83,7 +83,7 @@ namespace PelbeTia.Tests
             }
         }
 
-        // J8: the label of the shown article, a 65x40 mm PDF in the data folder, handed to the
+        // The label of the shown article, a 65x40 mm PDF in the data folder, handed to the
         // launcher; with no article shown (no price) no label is made.
         [Fact]
         public void EtichettaScriveEApreIlPdf()
