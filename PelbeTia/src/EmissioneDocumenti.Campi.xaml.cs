@@ -138,15 +138,15 @@ namespace PelbeTia
                 string Alias = EmissioneDocumenti_Barcode_Entry.Text.Trim();
                 try
                 {
-                    if (TipoLayout.ToUpper().Equals("SOLLETEC") && bEliminaCaratteriSporchiDaBarcodeLoggo)
+                    if (TipoLayout.ToUpper().Equals("SOLLETEC") && bEliminaCaratteriSporchiDaBarcodeLotto)
                     {
                         // Strip two fixed characters by code point from the scanned text. This
                         // runs only for this layout when the option is on. The cleaned text is
                         // written back to the entry.
-                        int ResultceAscii = 29;
-                        Alias = Alias.Replace(((Char)ResultceAscii).ToString(), "");
-                        ResultceAscii = 34;
-                        Alias = Alias.Replace(((Char)ResultceAscii).ToString(), "");
+                        int intAsciiDec = 29;
+                        Alias = Alias.Replace(((Char)intAsciiDec).ToString(), "");
+                        intAsciiDec = 34;
+                        Alias = Alias.Replace(((Char)intAsciiDec).ToString(), "");
 
                         EmissioneDocumenti_Barcode_Entry.Text = Alias;
                     }

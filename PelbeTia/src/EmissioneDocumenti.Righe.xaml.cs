@@ -437,19 +437,19 @@ namespace PelbeTia
                 // location. Only the first match is merged: its quantity is added to the new one
                 // and the old row is deleted, so the insert below replaces it. For example, an
                 // existing 3 plus a new 2 becomes one line of 5.
-                List<MovimentiTable> TestoArticoli = App.Database.CercaBarcodeArticoloMovimentiTablePerRaggruppamento("MM", EmissioneDocumenti_SiglaDoc_ComboBox.Text.Trim(), EmissioneDocumenti_Numero_Entry.Text.Trim(), "X", EmissioneDocumenti_Barcode_Entry.Text.Trim(), EmissioneDocumenti_Lotto_Entry.Text.Trim(), Scadenza, EmissioneDocumenti_Ubicazione_Entry.Text.Trim(), "", "");
-                if (TestoArticoli.Count > 0)
+                List<MovimentiTable> RigheDaAggiornare = App.Database.CercaBarcodeArticoloMovimentiTablePerRaggruppamento("MM", EmissioneDocumenti_SiglaDoc_ComboBox.Text.Trim(), EmissioneDocumenti_Numero_Entry.Text.Trim(), "X", EmissioneDocumenti_Barcode_Entry.Text.Trim(), EmissioneDocumenti_Lotto_Entry.Text.Trim(), Scadenza, EmissioneDocumenti_Ubicazione_Entry.Text.Trim(), "", "");
+                if (RigheDaAggiornare.Count > 0)
                 {
                     Single Quantita2 = 0;
                     // A failed parse leaves Quantita2 at 0, so an unreadable stored quantity adds
                     // nothing. The stored row is still deleted.
-                    Single.TryParse(TestoArticoli[0].Quantita.Replace(".", ","), out Quantita2);
+                    Single.TryParse(RigheDaAggiornare[0].Quantita.Replace(".", ","), out Quantita2);
                     Single Colli2 = 0;
-                    Single.TryParse(TestoArticoli[0].Colli, out Colli2);
+                    Single.TryParse(RigheDaAggiornare[0].Colli, out Colli2);
                     if (Colli2 <= 1)
                     {
                         Quantita = Quantita + Quantita2;
-                        App.Database.EliminaRigaMovimentiTable(TestoArticoli[0].ID);
+                        App.Database.EliminaRigaMovimentiTable(RigheDaAggiornare[0].ID);
                     }
                 }
 

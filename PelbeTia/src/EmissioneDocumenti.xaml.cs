@@ -34,7 +34,7 @@ namespace PelbeTia
         private bool DaSceltaArticolo = false;
         private bool InInserimentoBarcode = false;
         private bool InInserimentoRecord = false;
-        private bool bEliminaCaratteriSporchiDaBarcodeLoggo = false;
+        private bool bEliminaCaratteriSporchiDaBarcodeLotto = false;
         public string CodiceArticolo = "";
         private int BarcodeDa = 0;
         private int BarcodeA = 0;
@@ -136,7 +136,7 @@ namespace PelbeTia
                     TipoLayout = TempConfTable[0].TipoLayout;
                     Terminalino = TempConfTable[0].Terminalino.Trim();
 
-                    bEliminaCaratteriSporchiDaBarcodeLoggo = TempConfTable[0].EliminaCaratteriSporchiDaBarcodeLotto;
+                    bEliminaCaratteriSporchiDaBarcodeLotto = TempConfTable[0].EliminaCaratteriSporchiDaBarcodeLotto;
 
                     // These layouts offer only BD, CL and IN, hide the customer field, and take
                     // the source warehouse from the terminal's configured code instead of letting
@@ -497,28 +497,28 @@ namespace PelbeTia
 
         private async void EmissioneDocumenti_Magazzino_Button_Clicked(object sender, EventArgs e)
         {
-            var TempoSceltaMagazzino = new SceltaMagazzino();
+            var sceltaMagazzino = new SceltaMagazzino();
 
-            NavigationPage.SetHasNavigationBar(TempoSceltaMagazzino, false);
-            NavigationPage.SetHasBackButton(TempoSceltaMagazzino, false);
+            NavigationPage.SetHasNavigationBar(sceltaMagazzino, false);
+            NavigationPage.SetHasBackButton(sceltaMagazzino, false);
 
             // The current code goes in so the chooser can start from it; if the user leaves
             // without choosing, whatever the chooser holds at that point overwrites both code and
             // description below.
-            TempoSceltaMagazzino.CodiceMexal = CodiceMagazzino;
+            sceltaMagazzino.CodiceMexal = CodiceMagazzino;
 
-            await ((NavigationPage)Application.Current.MainPage).PushAsync(TempoSceltaMagazzino);
+            await ((NavigationPage)Application.Current.MainPage).PushAsync(sceltaMagazzino);
 
             // The chooser page is pushed without a result callback, so this polls every 200 ms
             // until it is no longer the top page and only then reads back the chosen warehouse;
             // reading right after PushAsync would get the values from before the choice.
-            while (((NavigationPage)Application.Current.MainPage).CurrentPage == TempoSceltaMagazzino)
+            while (((NavigationPage)Application.Current.MainPage).CurrentPage == sceltaMagazzino)
             {
                 await Task.Delay(200);
             }
 
-            EmissioneDocumenti_Magazzino_Entry.Text = TempoSceltaMagazzino.Magazzino;
-            CodiceMagazzino = TempoSceltaMagazzino.CodiceMexal;
+            EmissioneDocumenti_Magazzino_Entry.Text = sceltaMagazzino.Magazzino;
+            CodiceMagazzino = sceltaMagazzino.CodiceMexal;
             EmissioneDocumenti_Numero_Entry.Focus();
         }
     }

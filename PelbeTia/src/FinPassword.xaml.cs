@@ -98,7 +98,7 @@ namespace PelbeTia
                         Attivo = false;
                     }
                     else
-                    {                                                                               // Passador errata
+                    {                                                                               // Password errata
                         String TitoloMsg = "Errore";
                         String TestoMsg = "Password non riconosciuta";
 
@@ -122,7 +122,7 @@ namespace PelbeTia
                         Attivo = false;
                     }
                     else
-                    {                                                                               // Passador errata
+                    {                                                                               // Password errata
                         String TitoloMsg = "Errore";
                         String TestoMsg = "Password non riconosciuta";
 

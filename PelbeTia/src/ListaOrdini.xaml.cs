@@ -54,9 +54,9 @@ namespace PelbeTia
         public void ListaOrdini_Appearing(object sender, EventArgs args)
         {
             ListaOrdini_Ricerca_Entry.Text = Ricerca;
-            string Numero_Cifre_Articolo = "";
+            string FiltroUtente = "";
             List<ListaOrdiniTable> DocList = new List<ListaOrdiniTable>();
-            DocList = App.Database.RiempiGridListaMovimentiTable("OC", ListaOrdini_Ricerca_Entry.Text.Trim(), Numero_Cifre_Articolo);
+            DocList = App.Database.RiempiGridListaMovimentiTable("OC", ListaOrdini_Ricerca_Entry.Text.Trim(), FiltroUtente);
             ListaOrdini_DataGrid.ItemsSource = DocList;
             ListaOrdini_Ricerca_Entry.Focus();
         }

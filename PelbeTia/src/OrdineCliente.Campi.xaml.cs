@@ -82,13 +82,13 @@ namespace PelbeTia
                 #region SPECIFICO SOLLETEC - PULISCI BARCODE LOGGATO
                 // Scanners on this layout can embed control characters (decimal 29, the GS1 group
                 // separator, and 34, the double quote) that break the alias lookup. They are
-                // removed only when bEliminaCaratteriSporchiDaBarcodeLoggo is on. Any exception
+                // removed only when bEliminaCaratteriSporchiDaBarcodeLotto is on. Any exception
                 // here is shown and parsing continues with the alias as it stands.
                 try
                 {
                     if (TipoLayout.ToUpper().Equals("SOLLETEC")) //SOLLETEC
                     {
-                        if (bEliminaCaratteriSporchiDaBarcodeLoggo)
+                        if (bEliminaCaratteriSporchiDaBarcodeLotto)
                         {
                             int intAsciiDec = 0;
 

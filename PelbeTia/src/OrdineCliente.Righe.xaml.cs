@@ -408,17 +408,17 @@ namespace PelbeTia
 
                 sTitolo = "Conferma";
                 sMessaggio = "Barcode non trovato da evadere";
-                string CLuAfu = " con questa quantità";
+                string sConQuantita = " con questa quantità";
                 string sDom = ", vuoi inserirlo lo stesso?";
                 sTitolo = Supporto.Traduzione(TipoLayout, sTitolo);
                 sSI = Supporto.Traduzione(TipoLayout, sSI);
                 sAnnulla = Supporto.Traduzione(TipoLayout, sAnnulla);
                 sMessaggio = Supporto.Traduzione(TipoLayout, sMessaggio);
-                CLuAfu = Supporto.Traduzione(TipoLayout, CLuAfu);
+                sConQuantita = Supporto.Traduzione(TipoLayout, sConQuantita);
                 sDom = Supporto.Traduzione(TipoLayout, sDom);
                 // The "with this quantity" wording is added only when something is open but not
                 // enough. When nothing is open, the message just says the barcode was not found.
-                sMessaggio += ((QuantitaDaEvad > 0) ? CLuAfu : "") + sDom;
+                sMessaggio += ((QuantitaDaEvad > 0) ? sConQuantita : "") + sDom;
 
 
                 if (await DisplayAlert(
@@ -674,8 +674,8 @@ namespace PelbeTia
                     var player = Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current;
                     player.Load("Alert.mp3");
                     player.Play();
-                    string SIi = "SI";
-                    string Annullari = "Annulla";
+                    string SI = "SI";
+                    string Annulla = "Annulla";
                     string Titolo = "Conferma";
                     string Mess = "Sei sicuro di voler eliminare la riga selezionata?";
                     Titolo = Supporto.Traduzione(TipoLayout, Titolo);
@@ -683,8 +683,8 @@ namespace PelbeTia
                     if (await DisplayAlert(
                     Titolo,
                     Mess,
-                    SIi,
-                    Annullari))
+                    SI,
+                    Annulla))
                     {
                         App.Database.EliminaRigaMovimentiTable(ID);
                         AggiornaDataGrid("*");
@@ -705,21 +705,21 @@ namespace PelbeTia
                 else if (TipoLayout.ToUpper().Equals("TWOWAY") && ((MovimentiTable)e.RowData).Evaso != "X")
                 {
                     ID = ((MovimentiTable)e.RowData).ID;
-                    string AA = "[" + ((MovimentiTable)e.RowData).CodiceArticolo.Trim() + "/" + ((MovimentiTable)e.RowData).BarcodeArticolo.Trim() + "] ";
+                    string Articolo = "[" + ((MovimentiTable)e.RowData).CodiceArticolo.Trim() + "/" + ((MovimentiTable)e.RowData).BarcodeArticolo.Trim() + "] ";
                     var player = Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current;
                     player.Load("Alert.mp3");
                     player.Play();
-                    string SIi = "SI";
-                    string Annullari = "Annulla";
+                    string SI = "SI";
+                    string Annulla = "Annulla";
                     string Titolo = "Conferma";
-                    string Mess = AA + "Sei sicuro di voler eliminare la riga dalla tua lista?";
+                    string Mess = Articolo + "Sei sicuro di voler eliminare la riga dalla tua lista?";
                     Titolo = Supporto.Traduzione(TipoLayout, Titolo);
                     Mess = Supporto.Traduzione(TipoLayout, Mess);
                     if (await DisplayAlert(
                     Titolo,
                     Mess,
-                    SIi,
-                    Annullari))
+                    SI,
+                    Annulla))
                     {
                         App.Database.EliminaRigaMovimentiTable(ID);
                         AggiornaDataGrid("*");
@@ -727,11 +727,11 @@ namespace PelbeTia
                 }
                 else
                 {
-                    string Atte = "Attenzione";
+                    string Attenzione = "Attenzione";
                     string Mes = "Solo le righe che hai inserito tu si possono cancellare";
-                    Atte = Supporto.Traduzione(TipoLayout, Atte);
+                    Attenzione = Supporto.Traduzione(TipoLayout, Attenzione);
                     Mes = Supporto.Traduzione(TipoLayout, Mes);
-                    await DisplayAlert(Atte, Mes, "OK");
+                    await DisplayAlert(Attenzione, Mes, "OK");
                 }
                 OrdineCliente_Barcode_Entry.Focus();
             }

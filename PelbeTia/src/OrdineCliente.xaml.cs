@@ -37,7 +37,7 @@ namespace PelbeTia
         private bool InInserimentoRecord = false;
         private int BarcodeDa = 0;
         private int BarcodeA = 0;
-        private bool bEliminaCaratteriSporchiDaBarcodeLoggo=false;
+        private bool bEliminaCaratteriSporchiDaBarcodeLotto=false;
 
         public string NumeroOrdine = "";
         public string CodiceArticolo = "";
@@ -136,7 +136,7 @@ namespace PelbeTia
                     OrdineCliente_Magazzini.IsVisible = lsParametri[0].EvadiPerMagazzinoRiga;
                     EvadiPerMagazzinoRiga = lsParametri[0].EvadiPerMagazzinoRiga;
 
-                    bEliminaCaratteriSporchiDaBarcodeLoggo = lsParametri[0].EliminaCaratteriSporchiDaBarcodeLotto;
+                    bEliminaCaratteriSporchiDaBarcodeLotto = lsParametri[0].EliminaCaratteriSporchiDaBarcodeLotto;
 
                     // The package-number field starts at 0 when packages are named and at 1
                     // otherwise; it is seeded only when the field is visible.
@@ -278,7 +278,7 @@ namespace PelbeTia
 
         #region Pulsanti Uscita
         /// <summary>
-        /// DESCRIZIONE : Pulsante Chui di uscita dalla pagina con chiedi solo se non ho evaso tutto e non salvo nulla
+        /// DESCRIZIONE : Pulsante Chiudi di uscita dalla pagina con chiedi solo se non ho evaso tutto e non salvo nulla
         /// </summary>
         public async void OrdineCliente_Chiudi_Button_Click(object sender, System.EventArgs args)
         {

@@ -36,18 +36,18 @@ namespace PelbeTia
         {
             // Codice set by the caller acts as the initial search text, so the page opens filtered
             // on the current address.
-            List<IndirizziSpedizioneTable> rtknIndirizziSpedizioneTable = App.Database.CercaIndirizziSpedizioneTable(CodiceAnagrafica, Codice);
+            List<IndirizziSpedizioneTable> IndirizziSpedizioneList = App.Database.CercaIndirizziSpedizioneTable(CodiceAnagrafica, Codice);
 
-            if (rtknIndirizziSpedizioneTable.Count > 0)
+            if (IndirizziSpedizioneList.Count > 0)
             {
                 // Setting Text also fires TextChanged, which runs the search again with the
                 // description as filter.
-                SceltaIndirizzo_Ricerca_Entry.Text = rtknIndirizziSpedizioneTable[0].Descrizione;
+                SceltaIndirizzo_Ricerca_Entry.Text = IndirizziSpedizioneList[0].Descrizione;
                 SceltaIndirizzo_Ricerca_Entry.CursorPosition = 0;
                 SceltaIndirizzo_Ricerca_Entry.SelectionLength = SceltaIndirizzo_Ricerca_Entry.Text.Length;
 
-                SceltaIndirizzo_DataGrid.ItemsSource = rtknIndirizziSpedizioneTable;
-                SceltaIndirizzo_DataGrid.SelectedItem = rtknIndirizziSpedizioneTable[0];
+                SceltaIndirizzo_DataGrid.ItemsSource = IndirizziSpedizioneList;
+                SceltaIndirizzo_DataGrid.SelectedItem = IndirizziSpedizioneList[0];
             }
 
             //---------- Metodo obbligato ----------
@@ -88,19 +88,19 @@ namespace PelbeTia
 
         public void SceltaIndirizzo_Ricerca_Entry_TextChanged(object sender, TextChangedEventArgs e)
         {
-            List<IndirizziSpedizioneTable> rtknIndirizziSpedizioneTable = new List<IndirizziSpedizioneTable>();
+            List<IndirizziSpedizioneTable> IndirizziSpedizioneList = new List<IndirizziSpedizioneTable>();
 
             // Trim keeps leading or trailing spaces from changing the match; an empty filter is
             // passed through as is.
-            rtknIndirizziSpedizioneTable = App.Database.CercaIndirizziSpedizioneTable(CodiceAnagrafica, SceltaIndirizzo_Ricerca_Entry.Text.Trim());
+            IndirizziSpedizioneList = App.Database.CercaIndirizziSpedizioneTable(CodiceAnagrafica, SceltaIndirizzo_Ricerca_Entry.Text.Trim());
 
-            SceltaIndirizzo_DataGrid.ItemsSource = rtknIndirizziSpedizioneTable;
+            SceltaIndirizzo_DataGrid.ItemsSource = IndirizziSpedizioneList;
 
-            if (rtknIndirizziSpedizioneTable.Count > 0)
+            if (IndirizziSpedizioneList.Count > 0)
             {
                 // The first match is preselected so Enter or Scegli confirms it without touching
                 // the grid.
-                SceltaIndirizzo_DataGrid.SelectedItem = rtknIndirizziSpedizioneTable[0];
+                SceltaIndirizzo_DataGrid.SelectedItem = IndirizziSpedizioneList[0];
             }
         }
 
