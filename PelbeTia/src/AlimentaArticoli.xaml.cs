@@ -23,10 +23,10 @@ namespace PelbeTia
         public AlimentaArticoli()
         {
             InitializeComponent();
-            List<ConfigurazioneTable> X = App.Database.GetConfigurazioneTable();
-            if (X.Count > 0)
+            List<ConfigurazioneTable> Configurazione = App.Database.GetConfigurazioneTable();
+            if (Configurazione.Count > 0)
             {
-                TipoLayout = X[0].TipoLayout;
+                TipoLayout = Configurazione[0].TipoLayout;
             }
         }
         /// <summary>
@@ -43,13 +43,13 @@ namespace PelbeTia
             {
                 // Settings are read again on each appearance, so changes made elsewhere take
                 // effect when returning here. TipoLayout is read only once, in the constructor.
-                List<ConfigurazioneTable> X = App.Database.GetConfigurazioneTable();
-                if (X.Count > 0)
+                List<ConfigurazioneTable> Configurazione = App.Database.GetConfigurazioneTable();
+                if (Configurazione.Count > 0)
                 {
-                    RaggruppaQuantita = X[0].RaggruppaQuantita;
-                    CodiciAPeso = X[0].CodiciAPeso;
-                    CodiciGS1_128 = X[0].CodiciGS1_128;
-                    AlimentaUbicazioni = X[0].AlimentaUbicazioni;
+                    RaggruppaQuantita = Configurazione[0].RaggruppaQuantita;
+                    CodiciAPeso = Configurazione[0].CodiciAPeso;
+                    CodiciGS1_128 = Configurazione[0].CodiciGS1_128;
+                    AlimentaUbicazioni = Configurazione[0].AlimentaUbicazioni;
 
                     AlimentaArticoli_Ubicazione_Grid.IsVisible = AlimentaUbicazioni;
                     AlimentaArticoli_DataGrid_UbicazioneColumn.IsHidden = !AlimentaUbicazioni;
@@ -65,8 +65,8 @@ namespace PelbeTia
         {
             // The grid is reloaded from the database after every insert and delete rather than
             // patched in place.
-            List<MovimentiTable> X = App.Database.RiempiGridMovimentiTable("AB", "*", "", "X");
-            AlimentaArticoli_DataGrid.ItemsSource = X;
+            List<MovimentiTable> Movimenti = App.Database.RiempiGridMovimentiTable("AB", "*", "", "X");
+            AlimentaArticoli_DataGrid.ItemsSource = Movimenti;
         }
         public void AlimentaArticoli_Chiudi_Button_Click(Object sender, EventArgs args)
         {
@@ -114,32 +114,32 @@ namespace PelbeTia
         }
         async void AlimentaArticoli_Barcode_Entry_Unfocused(object sender, FocusEventArgs e)
         {
-            string B = AlimentaArticoli_Barcode_Entry.Text.Trim();
-            if (B != "")
+            string Barcode = AlimentaArticoli_Barcode_Entry.Text.Trim();
+            if (Barcode != "")
             {
                 // se è un barcode con GS1-128 verrà restituito il Codice Originale
-                string NumeroOrdine = "";
-                string Lotto = "";
-                string Utilizzo = "";
+                string Codice = "";
                 string Quantita = "";
+                string Lotto = "";
+                string Scadenza = "";
 
 
                 // May replace the scanned text with the code extracted from a GS1-128 or weighted
                 // barcode. The lookups below then use that code, and the entry shows it.
-                Supporto.AnalizzaBarcode(B, out NumeroOrdine, out Lotto, out Utilizzo, out Quantita, CodiciAPeso, CodiciGS1_128);
-                if (NumeroOrdine != "")
+                Supporto.AnalizzaBarcode(Barcode, out Codice, out Quantita, out Lotto, out Scadenza, CodiciAPeso, CodiciGS1_128);
+                if (Codice != "")
                 {
-                    B = AlimentaArticoli_Barcode_Entry.Text = NumeroOrdine;
+                    Barcode = AlimentaArticoli_Barcode_Entry.Text = Codice;
                 }
                 // Alias lookup comes first, and an exact article code is tried only when no alias
                 // matches. If no article code matches either, the search page is opened.
-                List<ArticoliTable> X = App.Database.CercaAliasArticoliTable(B);
-                if (X.Count > 0)
+                List<ArticoliTable> listArticoli = App.Database.CercaAliasArticoliTable(Barcode);
+                if (listArticoli.Count > 0)
                 {
-                    if (X.Count == 1)
+                    if (listArticoli.Count == 1)
                     {
-                        AlimentaArticoli_Descrizione_Entry.Text = X[0].Descrizione;
-                        CodiceArticolo = X[0].Codice;
+                        AlimentaArticoli_Descrizione_Entry.Text = listArticoli[0].Descrizione;
+                        CodiceArticolo = listArticoli[0].Codice;
                     }
                     else
                     {
@@ -147,23 +147,23 @@ namespace PelbeTia
                         // this page comes back skips reloading settings and the grid, which would
                         // otherwise steal focus from the Alias field.
                         DaSceltaArticolo = true;
-                        SceltaArticolo D = new SceltaArticolo();
-                        NavigationPage.SetHasNavigationBar(D, false);
-                        NavigationPage.SetHasBackButton(D, false);
-                        D.Alias = B;
-                        await ((NavigationPage)Application.Current.MainPage).PushAsync(D);
+                        SceltaArticolo sceltaArticolo = new SceltaArticolo();
+                        NavigationPage.SetHasNavigationBar(sceltaArticolo, false);
+                        NavigationPage.SetHasBackButton(sceltaArticolo, false);
+                        sceltaArticolo.Alias = Barcode;
+                        await ((NavigationPage)Application.Current.MainPage).PushAsync(sceltaArticolo);
                         // Waits until the pushed picker page is no longer on top and has set
                         // Chiuso, because PushAsync returns as soon as the page is shown, not when
                         // it closes. Polling every 200 ms keeps the UI thread free while waiting.
-                        while (((NavigationPage)Application.Current.MainPage).CurrentPage == D || D.Chiuso == false)
+                        while (((NavigationPage)Application.Current.MainPage).CurrentPage == sceltaArticolo || sceltaArticolo.Chiuso == false)
                         {
                             await Task.Delay(200);
                         }
-                        AlimentaArticoli_Descrizione_Entry.Text = D.Descrizione;
-                        CodiceArticolo = D.CodiceArticolo;
+                        AlimentaArticoli_Descrizione_Entry.Text = sceltaArticolo.Descrizione;
+                        CodiceArticolo = sceltaArticolo.CodiceArticolo;
                         // ConLotto is taken from the chosen article, while the search page always
                         // resets it to false.
-                        CodiceArticoloConLotto = D.ConLotto;
+                        CodiceArticoloConLotto = sceltaArticolo.ConLotto;
                         // An empty code from the picker means nothing was chosen, so the barcode
                         // field is cleared and Inserisci will later refuse the row.
                         if (CodiceArticolo == "")
@@ -176,30 +176,30 @@ namespace PelbeTia
                 else
                 {
                     // non trovato nella tabella degli alias, provo con la tabella degli articoli
-                    List<ArticoliTable> Y = App.Database.CercaCodiceArticoliTable(B);
-                    if (Y.Count > 0)
+                    List<ArticoliTable> listArticoliCodice = App.Database.CercaCodiceArticoliTable(Barcode);
+                    if (listArticoliCodice.Count > 0)
                     {
-                        AlimentaArticoli_Descrizione_Entry.Text = Y[0].Descrizione;
-                        CodiceArticolo = Y[0].Codice;
-                        CodiceArticoloConLotto = Y[0].ConLotto;
+                        AlimentaArticoli_Descrizione_Entry.Text = listArticoliCodice[0].Descrizione;
+                        CodiceArticolo = listArticoliCodice[0].Codice;
+                        CodiceArticoloConLotto = listArticoliCodice[0].ConLotto;
                     }
                     else
                     {
                         // non trovato neppure cosi, richiamo la RicercaArticolo che cerca l'Articolo direttamente su Mexal
                         DaSceltaArticolo = true;
-                        RicercaArticolo D = new RicercaArticolo();
-                        NavigationPage.SetHasNavigationBar(D, false);
-                        NavigationPage.SetHasBackButton(D, false);
-                        D.Articolo = AlimentaArticoli_Barcode_Entry.Text.Trim();
-                        await ((NavigationPage)Application.Current.MainPage).PushAsync(D);
-                        while (((NavigationPage)Application.Current.MainPage).CurrentPage == D || D.Chiuso == false)
+                        RicercaArticolo ricercaArticolo = new RicercaArticolo();
+                        NavigationPage.SetHasNavigationBar(ricercaArticolo, false);
+                        NavigationPage.SetHasBackButton(ricercaArticolo, false);
+                        ricercaArticolo.Articolo = AlimentaArticoli_Barcode_Entry.Text.Trim();
+                        await ((NavigationPage)Application.Current.MainPage).PushAsync(ricercaArticolo);
+                        while (((NavigationPage)Application.Current.MainPage).CurrentPage == ricercaArticolo || ricercaArticolo.Chiuso == false)
                         {
                             await Task.Delay(200);
                         }
-                        AlimentaArticoli_Descrizione_Entry.Text = D.Articolo;
+                        AlimentaArticoli_Descrizione_Entry.Text = ricercaArticolo.Articolo;
                         // The code returned by the search page replaces the scanned text as both
                         // the displayed barcode and the article code.
-                        AlimentaArticoli_Barcode_Entry.Text = CodiceArticolo = D.CodiceMexal;
+                        AlimentaArticoli_Barcode_Entry.Text = CodiceArticolo = ricercaArticolo.CodiceMexal;
                         CodiceArticoloConLotto = false;
                         AlimentaArticoli_Alias_Entry.Focus();
                     }
@@ -227,14 +227,14 @@ namespace PelbeTia
             {
                 return;
             }
-            List<ArticoliTable> T = App.Database.CercaAliasArticoliTable(AlimentaArticoli_Alias_Entry.Text.Trim());
+            List<ArticoliTable> listArticoliAlias = App.Database.CercaAliasArticoliTable(AlimentaArticoli_Alias_Entry.Text.Trim());
             // Each existing owner of this alias is checked in turn. If one is the current article,
             // insertion stops. If it belongs to another article, the user must confirm: "SI"
             // breaks out and inserts, "Annulla" returns without saving. After the first
             // confirmation, later owners are not checked.
-            foreach (ArticoliTable A in T)
+            foreach (ArticoliTable Articolo in listArticoliAlias)
             {
-                if (A.Codice == CodiceArticolo)
+                if (Articolo.Codice == CodiceArticolo)
                 {
                     Titolo = "Attenzione";
                     Messaggio = "Questo Alias esiste già per questo Articolo!";
@@ -251,7 +251,7 @@ namespace PelbeTia
                 Titolo = Supporto.Traduzione(TipoLayout, Titolo);
                 Testo1 = Supporto.Traduzione(TipoLayout, Testo1);
                 Testo2 = Supporto.Traduzione(TipoLayout, Testo2);
-                Messaggio = Testo1 + " [" + A.Codice + "], " + Testo2;
+                Messaggio = Testo1 + " [" + Articolo.Codice + "], " + Testo2;
                 Si = Supporto.Traduzione(TipoLayout, Si);
                 No = Supporto.Traduzione(TipoLayout, No);
                 if (await DisplayAlert(Titolo, Messaggio, Si, No))
