@@ -33,10 +33,10 @@ namespace PelbeTia
         {
             InitializeComponent();
 
-            List<ConfigurazioneTable> accountConfigurazione = App.Database.GetConfigurazioneTable();
-            if (accountConfigurazione.Count > 0)
+            List<ConfigurazioneTable> Configurazione = App.Database.GetConfigurazioneTable();
+            if (Configurazione.Count > 0)
             {
-                TipoLayout = accountConfigurazione[0].TipoLayout;
+                TipoLayout = Configurazione[0].TipoLayout;
                 // English labels are applied only for the IRDENG layout; every other layout keeps
                 // the Italian text from the XAML.
                 if (TipoLayout == "IRDENG")  // 10-03-2025 -> traduzione in inglese
@@ -69,14 +69,14 @@ namespace PelbeTia
             // Settings are reloaded each time the page appears, so changes made elsewhere take
             // effect without rebuilding the page; with no configuration row the barcode flags and
             // bounds keep their previous values.
-            List<ConfigurazioneTable> accountConfigurazione = App.Database.GetConfigurazioneTable();
-            if (accountConfigurazione.Count > 0)
+            List<ConfigurazioneTable> Configurazione = App.Database.GetConfigurazioneTable();
+            if (Configurazione.Count > 0)
             {
-                CodiciAPeso = accountConfigurazione[0].CodiciAPeso;
-                CodiciGS1_128 = accountConfigurazione[0].CodiciGS1_128;
-                BarcodeDa = accountConfigurazione[0].BarcodeDa;
-                BarcodeA = accountConfigurazione[0].BarcodeA;
-                TipoLayout = accountConfigurazione[0].TipoLayout;
+                CodiciAPeso = Configurazione[0].CodiciAPeso;
+                CodiciGS1_128 = Configurazione[0].CodiciGS1_128;
+                BarcodeDa = Configurazione[0].BarcodeDa;
+                BarcodeA = Configurazione[0].BarcodeA;
+                TipoLayout = Configurazione[0].TipoLayout;
             }
 
             VisionePrezzi_Ricerca_Entry.Focus();
@@ -320,11 +320,11 @@ namespace PelbeTia
 
 
                 string barcodeLetto = "";
-                string barcodeDataScadenza = "";
-                string barcodePeso = "";
-                string barcodePrezzo = "";
+                string barcodeQuantita = "";
+                string barcodeLotto = "";
+                string barcodeScadenza = "";
 
-                Supporto.AnalizzaBarcode(str_barcode, out barcodeLetto, out barcodeDataScadenza, out barcodePeso, out barcodePrezzo, CodiciAPeso, CodiciGS1_128);
+                Supporto.AnalizzaBarcode(str_barcode, out barcodeLetto, out barcodeQuantita, out barcodeLotto, out barcodeScadenza, CodiciAPeso, CodiciGS1_128);
 
                 if (barcodeLetto != "")
                 {
@@ -362,21 +362,21 @@ namespace PelbeTia
                         }
                     }
 
-                    List<ArticoliTable> accountArticoliAliasTable = App.Database.CercaAliasArticoliTable(alias);
+                    List<ArticoliTable> listArticoli = App.Database.CercaAliasArticoliTable(alias);
 
-                    if (accountArticoliAliasTable.Count > 0)
+                    if (listArticoli.Count > 0)
                     {
                         // TROVATO ALMENO 1 ALIAS
-                        if (accountArticoliAliasTable.Count == 1)
+                        if (listArticoli.Count == 1)
                         {
                             // TROVATO 1 SOLO ALIAS
-                            VisionePrezzi_Ricerca_Entry.Text = accountArticoliAliasTable[0].Codice;
-                            VisionePrezzi_Descrizione_Entry.Text = accountArticoliAliasTable[0].Descrizione;
-                            VisionePrezzi_Prezzo_Entry.Text = accountArticoliAliasTable[0].Prezzo;
-                            VisionePrezzi_Giacenza_Entry.Text = accountArticoliAliasTable[0].Giacenza;
-                            VisionePrezzi_Note_Entry.Text = accountArticoliAliasTable[0].Extra1;
-                            CodiceArticolo = accountArticoliAliasTable[0].Codice;
-                        } // if (accountArticoliAliasTable.Count == 1)
+                            VisionePrezzi_Ricerca_Entry.Text = listArticoli[0].Codice;
+                            VisionePrezzi_Descrizione_Entry.Text = listArticoli[0].Descrizione;
+                            VisionePrezzi_Prezzo_Entry.Text = listArticoli[0].Prezzo;
+                            VisionePrezzi_Giacenza_Entry.Text = listArticoli[0].Giacenza;
+                            VisionePrezzi_Note_Entry.Text = listArticoli[0].Extra1;
+                            CodiceArticolo = listArticoli[0].Codice;
+                        } // if (listArticoli.Count == 1)
                         else
                         {
                             // TROVATI PIU ALIAS
@@ -416,20 +416,20 @@ namespace PelbeTia
                                 }
                             }
 
-                        } // else // if (accountArticoliAliasTable.Count == 1)
+                        } // else // if (listArticoli.Count == 1)
 
-                    } // if (accountArticoliAliasTable.Count > 0)
+                    } // if (listArticoli.Count > 0)
                     else
                     {
-                        List<ArticoliTable> accountArticoliTable = App.Database.CercaCodiceArticoliTable(str_barcode);
+                        List<ArticoliTable> listArticoliCodice = App.Database.CercaCodiceArticoliTable(str_barcode);
 
-                        if (accountArticoliTable.Count > 0)
+                        if (listArticoliCodice.Count > 0)
                         {
-                            VisionePrezzi_Descrizione_Entry.Text = accountArticoliTable[0].Descrizione;
-                            VisionePrezzi_Prezzo_Entry.Text = accountArticoliTable[0].Prezzo;
-                            VisionePrezzi_Giacenza_Entry.Text = accountArticoliTable[0].Giacenza;
-                            VisionePrezzi_Note_Entry.Text = accountArticoliTable[0].Extra1;
-                        } // if (accountArticoliTable.Count > 0)
+                            VisionePrezzi_Descrizione_Entry.Text = listArticoliCodice[0].Descrizione;
+                            VisionePrezzi_Prezzo_Entry.Text = listArticoliCodice[0].Prezzo;
+                            VisionePrezzi_Giacenza_Entry.Text = listArticoliCodice[0].Giacenza;
+                            VisionePrezzi_Note_Entry.Text = listArticoliCodice[0].Extra1;
+                        } // if (listArticoliCodice.Count > 0)
                         else
                         {
                             // The not-found message is shown in the description field and
@@ -446,9 +446,9 @@ namespace PelbeTia
                             VisionePrezzi_Note_Entry.Text = "";
 
 
-                        } // else // if (accountArticoliTable.Count > 0)
+                        } // else // if (listArticoliCodice.Count > 0)
 
-                    } // else // if (accountArticoliAliasTable.Count > 0)
+                    } // else // if (listArticoli.Count > 0)
 
                     // The short delay lets the Entry finish updating its text before the whole
                     // content is selected, so the next scan overwrites it.
