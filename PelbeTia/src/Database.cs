@@ -655,10 +655,7 @@ GROUP BY NumeroDoc HAVING (Cliente LIKE '%' || ? || '%' OR NumeroDoc = ? OR Note
             // The appended "*" marks the unit as processed: "U1" becomes "U1*". A repeated scan of
             // the same barcode then no longer matches Extra2 and changes nothing. The update
             // covers every row of the document number whatever its TipoRecord.
-            string uats = barcodeSparato + "*";
-
-
-            _database.Execute("UPDATE MovimentiTable SET Extra2=?, UtenteTerminalino=?, Evaso = 'X' where numerodoc=? AND Extra2=? ", uats, UtenteTerminalino, NumeroDoc, barcodeSparato);
+            _database.Execute("UPDATE MovimentiTable SET Extra2=?, UtenteTerminalino=?, Evaso = 'X' where numerodoc=? AND Extra2=? ", barcodeSparato + "*", UtenteTerminalino, NumeroDoc, barcodeSparato);
         }
     }
 

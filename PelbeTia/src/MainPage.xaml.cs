@@ -47,10 +47,10 @@ namespace PelbeTia
 
         public void MainPage_Appearing(object sender, EventArgs args)
         {
-            var aa = App.Database.GetConfigurazioneTable();
-            if (aa.Count > 0)
+            var Configurazione = App.Database.GetConfigurazioneTable();
+            if (Configurazione.Count > 0)
             {
-                TipoLayout = aa[0].TipoLayout;
+                TipoLayout = Configurazione[0].TipoLayout;
             }
             if ((TipoLayout == "IRD") || (TipoLayout == "IRDENG"))
             {
@@ -402,14 +402,14 @@ namespace PelbeTia
                             uint dw2 = (uint)(10 * 1000);   // 10 secondi
                             uint dw3 = (uint)(4 * 1000);    // 4 secondi
                             byte[] inOptionValues = new byte[tam * 3];
-                            BitConverter.GetBytes((uint)dw1).CopyTo(inOptionValues, 0);
-                            BitConverter.GetBytes((uint)dw2).CopyTo(inOptionValues, tam);
-                            BitConverter.GetBytes((uint)dw3).CopyTo(inOptionValues, tam * 2);
+                            BitConverter.GetBytes(dw1).CopyTo(inOptionValues, 0);
+                            BitConverter.GetBytes(dw2).CopyTo(inOptionValues, tam);
+                            BitConverter.GetBytes(dw3).CopyTo(inOptionValues, tam * 2);
                             sock.IOControl(IOControlCode.KeepAliveValues, inOptionValues, null);
                             NetwkStream = tcpClient.GetStream();
 
                             BitConverter.GetBytes((int)12010).CopyTo(TCPSend_Max_BUFF1K_Byte, 0);
-                            BitConverter.GetBytes((int)(Modo)).CopyTo(TCPSend_Max_BUFF1K_Byte, 4);
+                            BitConverter.GetBytes(Modo).CopyTo(TCPSend_Max_BUFF1K_Byte, 4);
                             Codepage1252.GetBytes(VersioneClient.PadRight(50)).CopyTo(TCPSend_Max_BUFF1K_Byte, 8);
                             Codepage1252.GetBytes(Utente.PadRight(50)).CopyTo(TCPSend_Max_BUFF1K_Byte, 58);
                             Codepage1252.GetBytes(Password.PadRight(50)).CopyTo(TCPSend_Max_BUFF1K_Byte, 108);
@@ -598,7 +598,7 @@ namespace PelbeTia
 
                             BitConverter.GetBytes((int)1).CopyTo(TCPSend_Max_BUFF1K_Byte, 0);
                             BitConverter.GetBytes((uint)FileStreamCOMP.Length).CopyTo(TCPSend_Max_BUFF1K_Byte, 4);
-                            BitConverter.GetBytes((uint)SizeDATI).CopyTo(TCPSend_Max_BUFF1K_Byte, 8);
+                            BitConverter.GetBytes(SizeDATI).CopyTo(TCPSend_Max_BUFF1K_Byte, 8);
 
                             NetwkStream.Write(TCPSend_Max_BUFF1K_Byte, 0, 12);
                             DatiInviati = 0;
@@ -630,7 +630,7 @@ namespace PelbeTia
                             }
                             BitConverter.GetBytes((int)3).CopyTo(TCPSend_Max_BUFF1K_Byte, 0);
                             BitConverter.GetBytes((uint)FileStreamCOMP.Length).CopyTo(TCPSend_Max_BUFF1K_Byte, 4);
-                            BitConverter.GetBytes((uint)SizeDATI).CopyTo(TCPSend_Max_BUFF1K_Byte, 8);
+                            BitConverter.GetBytes(SizeDATI).CopyTo(TCPSend_Max_BUFF1K_Byte, 8);
                             NetwkStream.Write(TCPSend_Max_BUFF1K_Byte, 0, 12);
                             NetwkStream.Flush();
                             FileStreamCOMP.Close();
